@@ -180,7 +180,7 @@ namespace App.Filters
         /// </summary>
         internal static bool IsSet( ICollection list )
         {
-            CenterSpace.NMath.Stats.Set s = new CenterSpace.NMath.Stats.Set( Quadrant.Slot2 );
+            CenterSpace.NMath.Stats.Set s = new CenterSpace.NMath.Stats.Set( SetType.HashSet );
             IEnumerator ienum = list.GetEnumerator();
             while( ienum.MoveNext() )
             {

@@ -280,7 +280,7 @@ namespace App.Filters {
       DoubleList result = new DoubleList();
 
       try {
-        FOdTob criterion = FOdTob.Parse(expression);
+        DoubleFilter criterion = DoubleFilter.Parse(expression);
         for (int i = 0; i < x.Length; i++) {
           if (criterion.Matches(x[i])) result.Add(x[i]);
         }
@@ -629,7 +629,7 @@ namespace App.Filters {
     /// </summary>
     internal static void ApplyInPlace(double[] x, FO1To1 funcObj) {
       for (int i = 0; i < x.Length; i++) {
-        x[i] = funcObj.Apply(x[i]);
+        x[i] = funcObj.Transform(x[i]);
       }
     }
 
@@ -639,7 +639,7 @@ namespace App.Filters {
     internal static double[] Apply(double[] x, FO1To1 funcObj) {
       double[] newArray = new double[x.Length];
       for (int i = 0; i < x.Length; i++) {
-        newArray[i] = funcObj.Apply(x[i]);
+        newArray[i] = funcObj.Transform(x[i]);
       }
       return newArray;
     }
@@ -652,7 +652,7 @@ namespace App.Filters {
     /// <param name="criterion">Boolean criterion</param>
     /// <returns>the number of elements of <paramref name="x"/> that
     /// satisfy the criterion given by <paramref name="criterion"/></returns>
-    internal static int Count(double[] x, FOdTob criterion) {
+    internal static int Count(double[] x, DoubleFilter criterion) {
       int count = 0;
       for (int i = 0; i < x.Length; i++) {
         if (criterion.Matches(x[i])) count++;
@@ -664,8 +664,8 @@ namespace App.Filters {
     /// Finds the indices of the elements of a vector that satisfy a Boolean criterion.
     /// </summary>
     /// <returns>The number of matching elements.</returns>
-    internal static int FindIndices(double[] x, FOdTob criterion, out int[] indices) {
-      IndexList trueIndices = new IndexList(x.Length);
+    internal static int FindIndices(double[] x, DoubleFilter criterion, out int[] indices) {
+      IntList trueIndices = new IntList(x.Length);
       for (int i = 0; i < x.Length; i++) {
         if (criterion.Matches(x[i])) trueIndices.Add(i);
       }
@@ -685,8 +685,8 @@ namespace App.Filters {
         // All bins are half-open except the last, which also includes its upper edge. As a result,
         // a value that sits on an inner edge is counted once, and bins.Max is counted as well.
         // With bins {0,1,2}, the value 1 goes only into the second bin, and 2 is counted.
-        ValueFilters.IntervalType option = (i == bins.Length - 2) ? ValueFilters.IntervalType.ClosedRight : ValueFilters.IntervalType.ClosedNone;
-        FOdTob criterion = new ValueFilters.Between(lowerBound, upperBound, option);
+        ValueFilters.IntervalType option = (i == bins.Length - 2) ? ValueFilters.IntervalType.Closed : ValueFilters.IntervalType.ClosedOpen;
+        DoubleFilter criterion = new ValueFilters.Between(lowerBound, upperBound, option);
         counts[i] = Count(x, criterion);
       }
       return counts;
@@ -755,7 +755,7 @@ namespace App.Filters {
     /// <summary>
     /// Sums the elements of a vector that satisfy a Boolean criterion.
     /// </summary>
-    internal static double SumWhere(double[] x, FOdTob criterion) {
+    internal static double SumWhere(double[] x, DoubleFilter criterion) {
       double seed = 0.0;
       for (int i = 0; i < x.Length; i++) {
         if (criterion.Matches(x[i])) seed += x[i];
@@ -802,7 +802,7 @@ namespace App.Filters {
     internal static double[] Combine(double[] x, double[] y, FO2To1 funcObj) {
       double[] result = new double[x.Length];
       for (int i = 0; i < x.Length; i++) {
-        result[i] = funcObj.Apply(x[i], y[i]);
+        result[i] = funcObj.Transform(x[i], y[i]);
       }
       return result;
     }
@@ -813,7 +813,7 @@ namespace App.Filters {
     internal static double SumCombined(double[] x, double[] y, FO2To1 funcObj) {
       double sum = 0;
       for (int i = 0; i < x.Length; i++) {
-        sum += funcObj.Apply(x[i], y[i]);
+        sum += funcObj.Transform(x[i], y[i]);
       }
       return sum;
     }

@@ -823,7 +823,7 @@ namespace App.Filters
     /// <returns>a string representation of a table</returns>
     internal string Format( string separator, string elementSeparator )
     {
-      return StringUtils.Join( FormatRows( elementSeparator ), separator );
+      return CollectionHelpers.Join( FormatRows( elementSeparator ), separator );
     }
 
     internal string[] FormatRows( string sep )

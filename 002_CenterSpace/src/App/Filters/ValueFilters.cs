@@ -10,7 +10,7 @@ namespace App.Filters
         /// Filter for doubles greater than a given number.
         /// </summary>
         [Serializable]
-        internal class GreaterThan : FOdTob
+        internal class GreaterThan : DoubleFilter
         {
 
             internal GreaterThan( double value )
@@ -41,7 +41,7 @@ namespace App.Filters
         /// Filter for doubles greater than or equal to a given number.
         /// </summary>
         [Serializable]
-        internal class GreaterThanOrEqual : FOdTob
+        internal class GreaterThanOrEqual : DoubleFilter
         {
 
             internal GreaterThanOrEqual( double value )
@@ -66,7 +66,7 @@ namespace App.Filters
         /// Filter for doubles less than a given number.
         /// </summary>
         [Serializable]
-        internal class LessThan : FOdTob
+        internal class LessThan : DoubleFilter
         {
 
             internal LessThan( double value )
@@ -91,7 +91,7 @@ namespace App.Filters
         /// Filter for doubles less than or equal to a given number.
         /// </summary>
         [Serializable]
-        internal class LessThanOrEqual : FOdTob
+        internal class LessThanOrEqual : DoubleFilter
         {
 
             internal LessThanOrEqual( double value )
@@ -116,7 +116,7 @@ namespace App.Filters
         /// Filter for doubles equal to a given number.
         /// </summary>
         [Serializable]
-        internal class Equal : FOdTob
+        internal class Equal : DoubleFilter
         {
 
             internal Equal( double value )
@@ -167,7 +167,7 @@ namespace App.Filters
         /// Filter for doubles in a given range.
         /// </summary>
         [Serializable]
-        internal class Between : FOdTob
+        internal class Between : DoubleFilter
         {
 
             /// <summary>
@@ -240,7 +240,7 @@ namespace App.Filters
         /// Filter for integers greater than a given number.
         /// </summary>
         [Serializable]
-        internal class IntGreaterThan : FOiTob
+        internal class IntGreaterThan : IntFilter
         {
 
             internal IntGreaterThan( int value )
@@ -264,7 +264,7 @@ namespace App.Filters
         /// Filter for integers greater than or equal to a given number.
         /// </summary>
         [Serializable]
-        internal class IntGreaterThanOrEqual : FOiTob
+        internal class IntGreaterThanOrEqual : IntFilter
         {
             /// <summary>
             /// Constructor.
@@ -288,7 +288,7 @@ namespace App.Filters
         /// Filter for integers less than a given number.
         /// </summary>
         [Serializable]
-        internal class IntLessThan : FOiTob
+        internal class IntLessThan : IntFilter
         {
             /// <summary>
             /// Constructor.
@@ -312,7 +312,7 @@ namespace App.Filters
         /// Filter for integers less than or equal to a given number.
         /// </summary>
         [Serializable]
-        internal class IntLessThanOrEqual : FOiTob
+        internal class IntLessThanOrEqual : IntFilter
         {
             /// <summary>
             /// Constructor.
@@ -336,7 +336,7 @@ namespace App.Filters
         /// Filter for integers equal to a given number.
         /// </summary>
         [Serializable]
-        internal class IntEqual : FOiTob
+        internal class IntEqual : IntFilter
         {
             /// <summary>
             /// Constructor.
@@ -360,7 +360,7 @@ namespace App.Filters
         /// Filter for integers in a given range.
         /// </summary>
         [Serializable]
-        internal class IntBetween : FOiTob
+        internal class IntBetween : IntFilter
         {
             /// <summary>
             /// Constructor.
@@ -422,7 +422,7 @@ namespace App.Filters
         /// Filter for strings greater than a given string.
         /// </summary>
         [Serializable]
-        internal class StringGT : FOsTob
+        internal class StringGT : StringFilter
         {
             /// <summary>
             /// Constructor.
@@ -453,7 +453,7 @@ namespace App.Filters
         /// Filter for strings greater than or equal to a given string.
         /// </summary>
         [Serializable]
-        internal class StringGTOrEq : FOsTob
+        internal class StringGTOrEq : StringFilter
         {
             /// <summary>
             /// Constructor.
@@ -477,7 +477,7 @@ namespace App.Filters
         /// Filter for strings less than a given string.
         /// </summary>
         [Serializable]
-        internal class StringLT : FOsTob
+        internal class StringLT : StringFilter
         {
             /// <summary>
             /// Constructor.
@@ -499,7 +499,7 @@ namespace App.Filters
         /// <summary>
         /// Filter for strings less than or equal to a given string.
         /// </summary>
-        internal class StringLessThanOrEqual : FOsTob
+        internal class StringLessThanOrEqual : StringFilter
         {
             /// <summary>
             /// Constructor.
@@ -526,7 +526,7 @@ namespace App.Filters
         /// Filter for strings equal to a given string.
         /// </summary>
         [Serializable]
-        internal class StringEq : FOsTob
+        internal class StringEq : StringFilter
         {
             /// <summary>
             /// Constructor.
@@ -553,7 +553,7 @@ namespace App.Filters
         /// Filter for strings in a given range.
         /// </summary>
         [Serializable]
-        internal class StringBetween : FOsTob
+        internal class StringBetween : StringFilter
         {
             /// <summary>
             /// Constructor.

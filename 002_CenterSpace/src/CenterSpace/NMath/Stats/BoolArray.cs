@@ -194,7 +194,7 @@ namespace CenterSpace.NMath.Stats
 
     public override string ToString() 
     {
-      return Functions.ToString(bArray, ",");
+      return App.Filters.CollectionHelpers.Join(bArray, ",");
     }
 
     public int CompareTo(object obj) 

@@ -124,7 +124,7 @@ namespace CenterSpace.NMath.Stats
       {
       get
         {
-        return (string)properties_.GetProperty( "IntegerFormat",
+        return (string)properties_.GetOrDefault( "IntegerFormat",
           StatsSettings.IntegerFormat );
         }
 

@@ -14,7 +14,7 @@ namespace CenterSpace.NMath.Stats
         #region Static Public Factory Methods
 	internal static Dictionary CreateIndexMap( ICollection c )
 	{
-	    Set s = new Set(c, Quadrant.Slot0);
+	    Set s = new Set(c, SetType.SortedSet);
 	    Dictionary d = new Dictionary();
 	    int i=0;
 	    while (i<s.Count)
@@ -211,7 +211,7 @@ namespace CenterSpace.NMath.Stats
 	    {
 		// Spaces, tabs, line breaks, commas, semicolons and parentheses all separate numbers, so
 		// "(1, 2;3)" gives 1, 2, 3.
-		return ArrayLengthHelpers.ParseStrings(StringUtils.Tokens(x.ToString(), " \t\r\n,;()"));
+		return ArrayLengthHelpers.ParseStrings(StringUtils.Tokenize(x.ToString(), " \t\r\n,;()"));
 	    }
 	    catch (Exception)
 	    {
@@ -229,7 +229,7 @@ namespace CenterSpace.NMath.Stats
 		return (double[]) x;
 	    try
 	    {
-		return Sample2.ParseStrings(StringUtils.Tokens(x.ToString(), " \t\r\n,;()"));
+		return Sample2.ParseStrings(StringUtils.Tokenize(x.ToString(), " \t\r\n,;()"));
 	    }
 	    catch (Exception)
 	    {
@@ -245,7 +245,7 @@ namespace CenterSpace.NMath.Stats
 		return new string[] {};
 	    if (x is string[])
 		return (string[]) x;
-	    return StringUtils.Tokens(x.ToString(), " \t\r\n,;()");
+	    return StringUtils.Tokenize(x.ToString(), " \t\r\n,;()");
 	}
 
 	// Table value is of the form (

@@ -1,7 +1,6 @@
 namespace CenterSpace.NMath.Stats
 {
 using System;
-using System.Windows.Forms;
 
 using CenterSpace.NMath.Core;
 using CenterSpace.NMath.Matrix;

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using CenterSpace.NMath.Core;
 
 namespace CenterSpace.NMath.Stats
 {

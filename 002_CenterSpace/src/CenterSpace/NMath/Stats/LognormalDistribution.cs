@@ -223,9 +223,9 @@ namespace CenterSpace.NMath.Stats
       // The skewness is (e^a + 2) * sqrt(e^a - 1) with a = sigma^2. With sigma = 1 it is about
       // 6.18.
       skewness_ = (b + 2) * Math.Sqrt( b - 1.0 );
-      // This is excess kurtosis, hence the -3. With sigma = 1 it is about 110.9.
+      // This is excess kurtosis, hence the -6. With sigma = 1 it is about 110.9.
       kurtosis_ = Math.Exp( 4.0*a ) + 
-        2.0*Math.Exp( 3.0*a ) + 3.0*Math.Exp( 2.0*a ) - 3.0;
+        2.0*Math.Exp( 3.0*a ) + 3.0*Math.Exp( 2.0*a ) - 6.0;
       twoSigmaSqr_ = 2.0*a;
       sigmaRoot2pi_ = sigma_ * sqrt2pi;
       sigmaRoot2_ = sigma_ * Math.Sqrt( 2.0 );

@@ -70,9 +70,9 @@ namespace CenterSpace.NMath.Stats
 
     public double Mean
     {
-      // With n = 2 and p = 0.5 the mean is 2. When p = 0 this divides by zero, giving Infinity, or
+      // With n = 2 and p = 0.5 the mean is 4. When p = 0 this divides by zero, giving Infinity, or
       // NaN when n = 0.
-      get { return (n_ * (1 - p_)) / p_; }
+      get { return n_ / p_; }
     }
 
     public double Variance

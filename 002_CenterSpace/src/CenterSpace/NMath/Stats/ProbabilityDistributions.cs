@@ -435,8 +435,8 @@ namespace CenterSpace.NMath.Stats {
       // s is the reciprocal of the shape, so each Gamma argument below has the form 1 + j/shape.
       double s = 1.0/k;
       double g1 = 1.0 + s;
-      return (6*Math.Pow(G(g1), 4)
-        + 12*GSqaured(g1)*(1 + 2*s)
+      return (-6*Math.Pow(G(g1), 4)
+        + 12*GSqaured(g1)*G(1 + 2*s)
         - 3*GSqaured(1 + 2*s)
         - 4*G(g1)*G(1 + 3*s)
         + G(1 + 4*s))/Math.Pow(G(1 + 2*s)- GSqaured(g1), 2);

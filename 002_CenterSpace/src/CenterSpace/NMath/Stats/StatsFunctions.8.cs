@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using System.Windows.Forms;
 using CenterSpace.NMath.Core;
 
 

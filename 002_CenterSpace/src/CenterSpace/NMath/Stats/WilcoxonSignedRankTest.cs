@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using CenterSpace.NMath.Core;
-using System.Windows.Forms;
 
 namespace CenterSpace.NMath.Stats
 {
