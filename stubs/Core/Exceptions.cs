@@ -31,6 +31,8 @@ namespace CenterSpace.NMath.Core
       : base( String.Format( "{0}: mismatched sizes {1} x {2} and {3}.", operation, rows, cols, size ) ) { }
     public MismatchedSizeException( string operation, int rows1, int cols1, int rows2, int cols2 )
       : base( String.Format( "{0}: mismatched sizes {1} x {2} and {3} x {4}.", operation, rows1, cols1, rows2, cols2 ) ) { }
+    public MismatchedSizeException( string operation, DoubleMatrix a, DoubleMatrix b )
+      : this( operation, a.Rows, a.Cols, b.Rows, b.Cols ) { }
   }
 
   /// <summary>An index lies outside the bounds of an object.</summary>
