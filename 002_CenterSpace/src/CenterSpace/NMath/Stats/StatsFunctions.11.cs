@@ -576,7 +576,7 @@ namespace CenterSpace.NMath.Stats
       // branch divides by Length-1, which is zero for a single element.
       float sumOfSquares = NMathKernel.Kernel.SumOfSquares( data.Length, data.DataBlock, data.Stride );
       float variance;
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = sumOfSquares / data.Length;
       else
         variance = sumOfSquares / ( data.Length - 1 );
@@ -589,7 +589,7 @@ namespace CenterSpace.NMath.Stats
     {
       double sumOfSquares = NMathKernel.Kernel.SumOfSquares( data.Length, data.DataBlock, data.Stride );
       double variance;
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = sumOfSquares / data.Length;
       else
         variance = sumOfSquares / ( data.Length - 1 );
@@ -603,7 +603,7 @@ namespace CenterSpace.NMath.Stats
     {
       double sumOfSquares = NMathKernel.Kernel.SumOfSquares( data );
       double variance;
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = sumOfSquares / data.Length;
       else
         variance = sumOfSquares / ( data.Length - 1 );
@@ -628,7 +628,7 @@ namespace CenterSpace.NMath.Stats
       }
 
       double variance;
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = sum / data.Length;
       else
         variance = sum / ( data.Length - 1 );
@@ -696,7 +696,7 @@ namespace CenterSpace.NMath.Stats
 
       double variance;
 
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = sum / (double)data.Count;
       else
         variance = sum / (double)( data.Count - 1 );
@@ -745,7 +745,7 @@ namespace CenterSpace.NMath.Stats
 
       double variance;
 
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = ( sum / (double)size );
       else
         variance = ( sum / Math.Max( 1, (double)( size - 1 ) ) );
@@ -780,7 +780,7 @@ namespace CenterSpace.NMath.Stats
 
       double variance;
 
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         variance = ( sum / (double)size );
       else
         variance = ( sum / (double)( size - 1 ) );
@@ -862,7 +862,7 @@ namespace CenterSpace.NMath.Stats
         }
       }
 
-      if ( type == BiasType.Population )
+      if ( type == BiasType.Biased )
         return ( sum / size );
 
       // The Sample type divides by size-1. With one present value this is 0/0, giving NaN. Unlike

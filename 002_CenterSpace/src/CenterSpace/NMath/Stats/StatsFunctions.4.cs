@@ -267,7 +267,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     System.Single normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
     {
       normedCov = sumOfCrossProducts / data1.Length;
     }
@@ -325,7 +325,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     System.Double normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
     {
       normedCov = sumOfCrossProducts / data1.Length;
     }
@@ -383,7 +383,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     System.Double normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
     {
       normedCov = sumOfCrossProducts / data1.Length;
     }
@@ -441,7 +441,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     System.Double normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
     {
       normedCov = sumOfCrossProducts / data1.Length;
     }
@@ -688,8 +688,8 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     double normedCov;
-    // The divisor is n for BiasType.N; any other type uses n − 1.
-    if ( type == BiasType.N )
+    // The divisor is n for BiasType.Biased; any other type uses n − 1.
+    if ( type == BiasType.Biased )
     {
       normedCov = sumOfCrossProducts / size;
     }
@@ -766,7 +766,7 @@ public partial class StatsFunctions : NMathFunctions
     double normedCov;
     // The divisor is the count of good pairs, not the input length. Example: 10 positions with 3
     // NaN pairs use 7 or 6.
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
       normedCov = sumOfCrossProducts / goodData.Count;
     else  // BiasType.N_1
       normedCov = sumOfCrossProducts / ( goodData.Count - 1 );
@@ -833,7 +833,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     double normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
       normedCov = sumOfCrossProducts / goodData.Count;
     else  // BiasType.N_1
       normedCov = sumOfCrossProducts / ( goodData.Count - 1 );
@@ -1092,7 +1092,7 @@ public partial class StatsFunctions : NMathFunctions
     }
 
     double normedCov;
-    if ( type == BiasType.N )
+    if ( type == BiasType.Biased )
     {
       // The divisor counts only complete pairs. With a single complete pair, BiasType.N_1 divides
       // by zero.
@@ -1267,10 +1267,10 @@ public partial class StatsFunctions : NMathFunctions
           // cross-products for this pair of columns.
           FloatVector d1times21 = d1 * d2;
 
-          // Each entry is the sum of products of deviations divided by n for BiasType.N, and by n
-          // − 1 otherwise. Example: with 5 rows and N_1 the divisor is 4.
+          // Each entry is the sum of products of deviations divided by n for BiasType.Biased, and by n
+          // − 1 otherwise. Example: with 5 rows and Unbiased the divisor is 4.
           cov[j1, j2] = cov[j2, j1] = Sum( d1times21 ) /
-            ( ( type == BiasType.N ) ? data.Rows : data.Rows - 1 );
+            ( ( type == BiasType.Biased ) ? data.Rows : data.Rows - 1 );
         }
       }
     );
@@ -1429,7 +1429,7 @@ public partial class StatsFunctions : NMathFunctions
           // For BiasType.N_1 this divides by data.Rows − 1, which is why one-row data is rejected
           // above.
           cov[j1, j2] = cov[j2, j1] = Sum( d1times21 ) /
-            ( ( type == BiasType.N ) ? data.Rows : data.Rows - 1 );
+            ( ( type == BiasType.Biased ) ? data.Rows : data.Rows - 1 );
         }
       }
     );

@@ -761,9 +761,8 @@ namespace CenterSpace.NMath.Stats
       int numNonMissing = 0;
       for (int i = 0; i < d.Length; i++)
       {
-        // Missing entries are found by comparing against the column's MissingValue object, not
-        // through IsMissing.
-        if (data[i] != data.MissingValue)
+        // Missing entries are skipped as the column's IsMissing reports them.
+        if (!data.IsMissing(i))
         {
           try
           {

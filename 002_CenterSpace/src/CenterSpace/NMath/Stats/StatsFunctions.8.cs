@@ -824,8 +824,8 @@ namespace CenterSpace.NMath.Stats
         }
       }
 
-      // With no valid entries, validIndex is 0 and the range becomes (0, -1).
-      return result.SubColumn( new Range( 0, validIndex - 1 ) );
+      // With no valid entries, validIndex is 0 and the slice is empty.
+      return result.SubColumn( new Slice( 0, validIndex ) );
     }
 
     /// <summary>

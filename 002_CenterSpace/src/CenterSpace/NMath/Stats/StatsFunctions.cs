@@ -116,6 +116,7 @@ namespace CenterSpace.NMath.Stats {
 
     private static int polynomialSolveResult = PolynomialQPSolver.Solve( 4 );
     private static Type statsFunctionsType = typeof( double );
+    private static Type IntFunctionOwner = typeof( int );
 
     /// <summary>
     /// The NMath Stats version string for the current assembly.
