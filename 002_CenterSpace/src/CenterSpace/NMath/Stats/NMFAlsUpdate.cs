@@ -34,6 +34,12 @@ public class NMFAlsUpdate : INMFUpdateAlgorithm
   public NMFAlsUpdate()
   {
   }
+
+  /// <summary>Deserialization constructor, called by the derived classes.</summary>
+  protected NMFAlsUpdate( System.Runtime.Serialization.SerializationInfo si,
+    System.Runtime.Serialization.StreamingContext ctx )
+  {
+  }
   
   /// <summary> Cost function for this algorithm. </summary>
   /// <remarks>

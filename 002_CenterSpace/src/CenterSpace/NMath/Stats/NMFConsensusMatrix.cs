@@ -58,8 +58,8 @@ namespace CenterSpace.NMath.Stats
       : this( data.ToDoubleMatrix(), k, numberOfRuns, nmf )
     {
       // Labels are set only after the chained constructor has already computed the consensus.
-      if ( data.ColumnNames != null && data.ColumnNames.Length != 0 )
-        SetLabels( data.ColumnNames );
+      if ( data.ColumnHeaders != null && data.ColumnHeaders.Length != 0 )
+        SetLabels( data.ColumnHeaders );
     }
 
     /// <summary>Constructor</summary>

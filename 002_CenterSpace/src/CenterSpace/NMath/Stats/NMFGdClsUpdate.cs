@@ -41,6 +41,14 @@ namespace CenterSpace.NMath.Stats
       : this( DEFAULT_LAMBDA )
     {
     }
+
+    /// <summary>Deserialization constructor, called by the derived classes; it takes the default
+    /// lambda.</summary>
+    protected NMFGdClsUpdate( System.Runtime.Serialization.SerializationInfo si,
+      System.Runtime.Serialization.StreamingContext ctx )
+      : this( DEFAULT_LAMBDA )
+    {
+    }
     #endregion
 
     /// <summary>Least square updates default lambda</summary>

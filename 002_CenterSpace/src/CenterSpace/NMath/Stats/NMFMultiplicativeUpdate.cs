@@ -22,6 +22,12 @@ namespace CenterSpace.NMath.Stats
     {
     }
 
+    /// <summary> Deserialization constructor, called by the derived classes.</summary>
+    protected NMFMultiplicativeUpdate( System.Runtime.Serialization.SerializationInfo si,
+      System.Runtime.Serialization.StreamingContext ctx )
+    {
+    }
+
     ///<summary>Returns a deep copy of this object.</summary>
     public object Clone()
     {

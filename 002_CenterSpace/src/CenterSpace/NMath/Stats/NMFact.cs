@@ -176,6 +176,14 @@ namespace CenterSpace.NMath.Stats
         stepCost_ = new DoubleVector( 1 );
       }
     }
+
+    /// <summary> Deserialization constructor, called by the derived classes; it takes the default
+    /// settings. </summary>
+    protected NMFact( System.Runtime.Serialization.SerializationInfo si,
+      System.Runtime.Serialization.StreamingContext ctx )
+      : this()
+    {
+    }
     #endregion
 
     /// <summary> Gets the W matrix. </summary>

@@ -85,7 +85,7 @@ namespace CenterSpace.NMath.Stats {
     /// <param name="updateAlgorithm">
     /// Algorithm used for updates.
     /// </param>
-    public NNMFact( int numIterations, INNMFUpdateAlgorithm updateAlgorithm )
+    public NNMFact( int numIterations, INMFUpdateAlgorithm updateAlgorithm )
       : base( numIterations, updateAlgorithm ) { }
 
     /// <summary>
@@ -94,7 +94,7 @@ namespace CenterSpace.NMath.Stats {
     /// <param name="updateAlgorithm">
     /// Algorithm used for updates.
     /// </param>
-    public NNMFact( INNMFUpdateAlgorithm updateAlgorithm )
+    public NNMFact( INMFUpdateAlgorithm updateAlgorithm )
       : base( updateAlgorithm ) { }
 
     /// <summary>
@@ -112,7 +112,7 @@ namespace CenterSpace.NMath.Stats {
     /// Algorithm used for updates.
     /// </param>
     public NNMFact( bool computeCostAtEachStep, int numIterations,
-                    INNMFUpdateAlgorithm updateAlgorithm )
+                    INMFUpdateAlgorithm updateAlgorithm )
       : base( computeCostAtEachStep, numIterations, updateAlgorithm ) { }
 
     #region Serialization
@@ -153,7 +153,7 @@ namespace CenterSpace.NMath.Stats {
 
       // Cloning goes through the interface, so whichever concrete algorithm was passed to a
       // constructor is copied by its own Clone.
-      clone.updateAlgorithm_ = (INNMFUpdateAlgorithm)updateAlgorithm_.Clone();
+      clone.updateAlgorithm_ = (INMFUpdateAlgorithm)updateAlgorithm_.Clone();
       return clone;
     }
 
