@@ -20,6 +20,8 @@ namespace CenterSpace.NMath.Core
     private double max_;
     private Type type_;
 
+    public Interval() : this( 0.0, 0.0, Type.Closed ) { }
+
     public Interval( double min, double max ) : this( min, max, Type.Closed ) { }
 
     public Interval( double min, double max, Type type )

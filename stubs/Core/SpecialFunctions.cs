@@ -16,6 +16,8 @@ namespace CenterSpace.NMath.Core
     /// <summary>The regularized lower incomplete gamma function P(a, x).</summary>
     public static double IncompleteGamma( double a, double x )
     {
+      // P(a, x) tends to 1 as x grows without bound.
+      if ( Double.IsPositiveInfinity( x ) ) return 1.0;
       return MathNet.Numerics.SpecialFunctions.GammaLowerRegularized( a, x );
     }
 

@@ -189,7 +189,7 @@ namespace CenterSpace.NMath.Stats
         // Result is shifted. Keep all results, padding front and back
         // with zeros.
         case BoundaryOption.PadWithZeros:
-          range = new Range(numberLeft_, (work_.Length - numberRight_) - 1);
+          range = new Range(numberRight_, (work_.Length - numberLeft_) - 1);
           filteredData[Slice.All] = work_[range];
           break;
 
@@ -219,7 +219,7 @@ namespace CenterSpace.NMath.Stats
 
         // Any value not in the enum is handled like PadWithZeros.
         default:
-          range = new Range(numberLeft_, (work_.Length - numberRight_) - 1);
+          range = new Range(numberRight_, (work_.Length - numberLeft_) - 1);
           filteredData[Slice.All] = work_[range];
           break;
       }

@@ -126,8 +126,7 @@ namespace CenterSpace.NMath.Stats {
       get {
         Interval ci = new Interval();
         if (data.Length <= 30) {
-          // The distribution is built with n degrees of freedom rather than n - 1.
-          TDistribution tdist = new TDistribution(data.Length);
+          TDistribution tdist = new TDistribution(data.Length - 1);
           // InverseCDF(0.025) is negative, so it is negated to get the positive two-sided critical
           // value, for example about 1.96 in the normal case.
           double t = (-1.0) * tdist.InverseCDF(0.5 * (1.0 - 0.95));
@@ -265,8 +264,8 @@ namespace CenterSpace.NMath.Stats {
 
       // Subgroup sizes beyond the table are clamped, so every larger subgroup uses the same d2
       // divisor.
-      if (subSize >= D2Values.Length)
-        subSize = D2Values.Length - 1;
+      if (subSize > D2Values.Length)
+        subSize = D2Values.Length;
 
       // d2 is indexed by subgroup size minus 1. Example: size 2 reads index 1, which is 1.128, so
       // an average range of 2.256 gives a sigma of 2.
