@@ -2,7 +2,6 @@ using System;
 using CenterSpace.NMath.Analysis;
 using CenterSpace.NMath.Core;
 using CenterSpace.NMath.Matrix;
-using CenterSpace.NMath.Matrix.LinearSolvers;
 
 namespace CenterSpace.NMath.Stats {
 

@@ -159,10 +159,9 @@ namespace CenterSpace.NMath.Stats
       // InverseCDF of alpha/2 is the lower-tail quantile, which is negative for alpha below 1. For
       // alpha = 0.05 and 17 degrees of freedom it is about -2.11.
       double tstat = dist.InverseCDF(alpha / 2.0);
-      // Because tstat is negative, wid is negative too, so the value minus wid is the larger end.
-      // Interval is handed the lower and upper bounds in reversed order.
+      // Because tstat is negative, wid is negative too, so the value plus wid is the lower end.
       double wid = System.Math.Sqrt( parameterVariance_ ) * tstat;
-      return new Interval(parameterValue_ - wid, parameterValue_ + wid, Interval.Type.Closed);
+      return new Interval(parameterValue_ + wid, parameterValue_ - wid, Interval.Type.Closed);
     }
 
     /// <summary>
