@@ -15,8 +15,7 @@ namespace CenterSpace.NMath.Stats {
 		private AnovaRegressionSubjectParam(){}
 
 		/// <summary>
-		/// The degrees of freedom arrive as an int and are widened to double only because the base
-		/// constructor takes a double.
+		/// The last argument is the encoding of the factor level, handed to the base constructor.
 		/// </summary>
 		internal AnovaRegressionSubjectParam(LinearRegression regression, 
 			int paramIndex,
@@ -24,7 +23,7 @@ namespace CenterSpace.NMath.Stats {
 			int subjectNumber,
 			string factorName,
 			object factorLevel,
-			int degreesOfFreedom) :
+			double degreesOfFreedom) :
 						base(regression, paramIndex, parameterValue, factorName, 
 								factorLevel, (double)degreesOfFreedom) {
 			subjectNumber_ = subjectNumber;

@@ -145,10 +145,10 @@ namespace CenterSpace.NMath.Stats {
 
       // Now recreate the regression matrix with the interaction parameters present.
       olROrderF2F1 = GetOrderedRegression(data, factorAColIndex, factorBColIndex, dataColIndex,
-                                                ParameterOrder.Interaction_FactorB_FactorA);
+                                                ParameterOrder.FactorA_FactorB_Interaction);
 
-      // Get the parameter slices for the ParameterOrder.Interaction_FactorB_FactorA ordering.
-      ParameterSlices olRInter12F2F1ParSol = GetParameterSlices(ParameterOrder.Interaction_FactorB_FactorA);
+      // Get the parameter slices for the ParameterOrder.FactorA_FactorB_Interaction ordering.
+      ParameterSlices olRInter12F2F1ParSol = GetParameterSlices(ParameterOrder.FactorA_FactorB_Interaction);
 
       varSumsOfSquares = ComputeFactorSumsOfSquares(olROrderF2F1.Regression.RegressionMatrix,
                                                     olRInter12F2F1ParSol.ParamOrder, olROrderF2F1.ParamSlices);
