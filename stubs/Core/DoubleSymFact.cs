@@ -28,6 +28,10 @@ namespace CenterSpace.NMath.Matrix
     /// <summary>The solution X of A X = B.</summary>
     public DoubleMatrix Solve( DoubleMatrix B )
     {
+      if ( B.Rows != lu_.U.RowCount )
+      {
+        throw new MismatchedSizeException( "Symmetric solve", lu_.U.RowCount, lu_.U.ColumnCount, B.Rows, B.Cols );
+      }
       return MatrixFunctions.FromMathNet( lu_.Solve( MatrixFunctions.ToMathNet( B ) ) );
     }
   }

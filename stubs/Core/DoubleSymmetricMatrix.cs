@@ -35,6 +35,10 @@ namespace CenterSpace.NMath.Matrix
     public DoubleSymmetricMatrix( DoubleMatrix A )
       : this( A.Rows )
     {
+      if ( A.Rows != A.Cols )
+      {
+        throw new MatrixNotSquareException( String.Format( "A {0} x {1} matrix is not square.", A.Rows, A.Cols ) );
+      }
       for ( int j = 0; j < order_; j++ )
       {
         for ( int i = j; i < order_; i++ )

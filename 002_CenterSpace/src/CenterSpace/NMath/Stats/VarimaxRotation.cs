@@ -257,7 +257,7 @@ namespace CenterSpace.NMath.Stats
       {
         // The strided path needs an elementwise product here; the compact path above computes it
         // as Xd[i]*Yd[i].
-        NMathFunctions.Product(X, Y, YXT);
+        DoubleMatrix.Multiply(X, Y, YXT);
         if (IsCompact(XT, YXT))
         {
           double[] diagd = XT.DataBlock.Data;
