@@ -37,7 +37,7 @@ namespace CenterSpace.NMath.Matrix
     {
       if ( A.Rows != A.Cols )
       {
-        throw new MatrixNotSquareException( String.Format( "A {0} x {1} matrix is not square.", A.Rows, A.Cols ) );
+        throw new MatrixNotSquareException( String.Format( "A symmetric matrix needs a square matrix, found {0} x {1}.", A.Rows, A.Cols ) );
       }
       for ( int j = 0; j < order_; j++ )
       {
