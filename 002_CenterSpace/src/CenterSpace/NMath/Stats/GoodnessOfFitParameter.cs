@@ -147,8 +147,8 @@ namespace CenterSpace.NMath.Stats
          // many degrees of freedom gives about -1.96.
          double t = tDistribution.InverseCDF(alpha/2);
          double tTimeStdError = standardError_*t;
-         return new Interval(value_ - tTimeStdError,
-                             value_ + tTimeStdError, Interval.Type.Inclusive);
+         return new Interval(value_ + tTimeStdError,
+                             value_ - tTimeStdError, Interval.Type.Inclusive);
       }
 
       /// <summary>
