@@ -328,6 +328,24 @@ namespace CenterSpace.NMath.Stats
       return columns_[col].GetFactor();
     }
 
+    /// <summary>
+    /// Returns the row key header and the column names, then one line for each row with its key
+    /// and cells, separated by tabs.
+    /// </summary>
+    public override string ToString()
+    {
+      System.Text.StringBuilder sb = new System.Text.StringBuilder( rowKeyHeader_ );
+      foreach( IDFColumn column in columns_ )
+        sb.Append( '\t' ).Append( column.Name );
+      for( int i = 0; i < Rows; i++ )
+      {
+        sb.Append( Environment.NewLine ).Append( rowKeys_[i] );
+        foreach( IDFColumn column in columns_ )
+          sb.Append( '\t' ).Append( column.ToString( i ) );
+      }
+      return sb.Append( Environment.NewLine ).ToString();
+    }
+
     private DataFrame SubFrame( Subset rows )
     {
       DataFrame sub = new DataFrame();

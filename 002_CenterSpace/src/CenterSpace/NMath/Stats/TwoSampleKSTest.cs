@@ -357,7 +357,11 @@ namespace CenterSpace.NMath.Stats
 
         // Advances sample one when its current value is the smaller one or the two are equal, or
         // when sample two is exhausted.
-        if (done2 || (x1 <= x2 && !done1))
+        // Both steps are decided before either runs, so a sample that ends in this pass does not
+        // also step the other one past the gap to be measured.
+        bool step1 = done2 || (x1 <= x2 && !done1);
+        bool step2 = done1 || (x2 <= x1 && !done2);
+        if (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -369,7 +373,7 @@ namespace CenterSpace.NMath.Stats
 
         // On a tie both branches run in the same pass, so equal values step both CDFs before the
         // gap is measured. This avoids a false gap between tied points.
-        if (done1 || (x2 <= x1 && !done2))
+        if (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;
@@ -430,7 +434,9 @@ namespace CenterSpace.NMath.Stats
 
         // Same tie handling as the DoubleVector version. When x1 equals x2, both counters advance
         // in one pass.
-        if (done2 || (x1 <= x2 && !done1))
+        bool step1 = done2 || (x1 <= x2 && !done1);
+        bool step2 = done1 || (x2 <= x1 && !done2);
+        if (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -440,7 +446,7 @@ namespace CenterSpace.NMath.Stats
             done1 = true;
         }
 
-        if (done1 || (x2 <= x1 && !done2))
+        if (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;
@@ -499,7 +505,9 @@ namespace CenterSpace.NMath.Stats
 
         // Same merge as the other overloads, which must stay identical so every input type gives
         // the same statistic.
-        if (done2 || (x1 <= x2 && !done1))
+        bool step1 = done2 || (x1 <= x2 && !done1);
+        bool step2 = done1 || (x2 <= x1 && !done2);
+        if (step1)
         {
           count1++;
           cdf1 = (double)count1 / (double)N1_;
@@ -509,7 +517,7 @@ namespace CenterSpace.NMath.Stats
             done1 = true;
         }
 
-        if (done1 || (x2 <= x1 && !done2))
+        if (step2)
         {
           count2++;
           cdf2 = (double)count2 / (double)N2_;
@@ -570,7 +578,9 @@ namespace CenterSpace.NMath.Stats
 
         // d1[i] is cast to double. NaN values were removed by the public Update before the
         // comparison here.
-        if (done2 || (x1 <= x2 && !done1))
+        bool step1 = done2 || (x1 <= x2 && !done1);
+        bool step2 = done1 || (x2 <= x1 && !done2);
+        if (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -580,7 +590,7 @@ namespace CenterSpace.NMath.Stats
             done1 = true;
         }
 
-        if (done1 || (x2 <= x1 && !done2))
+        if (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;

@@ -559,16 +559,16 @@ namespace CenterSpace.NMath.Stats
             switch (this.Type)
             {
                case HypothesisType.Left:
-                  // Here LeftProbability = P(W <= Statistic - 1), so P for a left test is P(W <
-                  // Statistic).
+                  // Here LeftProbability = P(W <= Statistic), the left tail including the
+                  // observed value.
                   this.LeftProbability = 
-                     ComputeExactPValue(this.Statistic - 1, N);
+                     ComputeExactPValue(this.Statistic, N);
                   break;
                case HypothesisType.Right:
                default:
-                  // Here RightProbability = 1 - P(W <= Statistic), which is P(W > Statistic).
+                  // Here RightProbability = 1 - P(W <= Statistic - 1), which is P(W >= Statistic).
                   this.LeftProbability = 
-                     ComputeExactPValue(this.Statistic, N);
+                     ComputeExactPValue(this.Statistic - 1, N);
                   break;
                case HypothesisType.TwoSided:
                   // Above the midpoint the Statistic - 1 form is used, so the right tail becomes
