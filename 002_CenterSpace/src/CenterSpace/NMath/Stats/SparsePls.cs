@@ -53,8 +53,8 @@ namespace CenterSpace.NMath.Stats
     {
       get
       {
-        // The coefficients are built once on first use and then reused. The formula is B = W
-        // (PᵀW)⁻¹ R Qᵀ, in the scaled units of X and Y.
+        // The coefficients are built on first use after each fit and then reused. The formula is
+        // B = W (PᵀW)⁻¹ R Qᵀ, in the scaled units of X and Y.
         if (_B == null)
         {
           DoubleMatrix inversePTP = NMathFunctions.Inverse(NMathFunctions.TransposeProduct(m_P, m_W));
@@ -159,26 +159,6 @@ namespace CenterSpace.NMath.Stats
     {
       checkvalid(X, Y, numComponents, m_keepX, m_keepY);
 
-      // A null keep array means every variable is kept for every component. Then the number
-      // dropped is zero and no soft thresholding happens.
-      if (m_keepX == null)
-      {
-        m_keepX = new int[numComponents];
-        for (int i = 0; i < m_keepX.Length; i++)
-        {
-          m_keepX[i] = X.Cols;
-        }
-      }
-
-      if (m_keepY == null)
-      {
-        m_keepY = new int[numComponents];
-        for (int i = 0; i < m_keepY.Length; i++)
-        {
-          m_keepY[i] = Y.Cols;
-        }
-      }
-
 
       // Do NIPALS-like algorithm to maximize the covariance between X and Y.
 
@@ -209,6 +189,7 @@ namespace CenterSpace.NMath.Stats
         throw new NMathException($"Y variable with zero variance found in column {idx}");
 
       m_iterations = new List<int>();
+      _B = null;
 
       // Both standard deviation checks come before this call, so a zero-variance column throws
       // before any component is computed.
@@ -315,9 +296,10 @@ namespace CenterSpace.NMath.Stats
       for (int i = 0; i < m_numComponents; i++)
       {
         // The number of variables dropped from this component; zero skips the soft threshold. With
-        // 10 columns in X and keepX[i] = 3, seven weights are driven to zero.
-        int senaltalaX = m_xCols - m_keepX[i];
-        int senaltalaY = m_yCols - m_keepY[i];
+        // 10 columns in X and keepX[i] = 3, seven weights are driven to zero. A null keep array
+        // keeps every variable, and stays null so that a later fit may ask for other components.
+        int senaltalaX = m_keepX == null ? 0 : m_xCols - m_keepX[i];
+        int senaltalaY = m_keepY == null ? 0 : m_yCols - m_keepY[i];
 
         // Missing cells are zeroed in a fresh copy for each component because x and y are deflated
         // after each pass. The positions come from the original data and do not change.
