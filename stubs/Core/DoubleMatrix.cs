@@ -327,7 +327,6 @@ namespace CenterSpace.NMath.Core
       c.CopyFrom( a / b );
     }
 
-    public static DoubleMatrix operator +( DoubleMatrix a, DoubleMatrix b ) { return Combine( a, b, ( x, y ) => x + y ); }
     public static DoubleMatrix operator -( DoubleMatrix a, DoubleMatrix b ) { return Combine( a, b, ( x, y ) => x - y ); }
     public static DoubleMatrix operator *( DoubleMatrix a, DoubleMatrix b ) { return Combine( a, b, ( x, y ) => x * y ); }
     public static DoubleMatrix operator /( DoubleMatrix a, DoubleMatrix b ) { return Combine( a, b, ( x, y ) => x / y ); }

@@ -1,7 +1,6 @@
 // Stand-in for the base numeric library: a vector of doubles that may view another object's data.
 using System;
 using System.Collections;
-using System.Globalization;
 
 namespace CenterSpace.NMath.Core
 {
@@ -16,8 +15,6 @@ namespace CenterSpace.NMath.Core
     private DoubleDataBlock data_;
     private int length_;
     private int stride_;
-
-    public DoubleVector() : this( 0 ) { }
 
     public DoubleVector( int length ) : this( new DoubleDataBlock( new double[length], 0 ), length, 1 ) { }
 
@@ -37,35 +34,11 @@ namespace CenterSpace.NMath.Core
     public DoubleVector( params double[] values )
       : this( new DoubleDataBlock( (double[])values.Clone(), 0 ), values.Length, 1 ) { }
 
-    /// <summary>Parses "[ 1 2 3 ]"; the brackets and commas are optional.</summary>
-    public DoubleVector( string s )
-      : this( new DoubleDataBlock( Parse( s ), 0 ), 0, 1 )
-    {
-      length_ = data_.Data.Length;
-    }
-
     public DoubleVector( DoubleDataBlock data, int length, int stride )
     {
       data_ = data;
       length_ = length;
       stride_ = stride;
-    }
-
-    private static double[] Parse( string s )
-    {
-      string[] tokens = s.Trim().TrimStart( '[' ).TrimEnd( ']' ).Split(
-        new char[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries );
-      double[] values = new double[tokens.Length];
-      for ( int i = 0; i < tokens.Length; i++ )
-      {
-        double d;
-        if ( !Double.TryParse( tokens[i], NumberStyles.Float, CultureInfo.InvariantCulture, out d ) )
-        {
-          throw new NMathFormatException( "Cannot parse a vector from \"" + s + "\"." );
-        }
-        values[i] = d;
-      }
-      return values;
     }
 
     public int Length { get { return length_; } }

@@ -15,7 +15,7 @@ namespace CenterSpace.NMath.Core
   /// Position.End, the last element of the object that the range indexes.
   /// </summary>
   [Serializable]
-  public class Range : ICloneable
+  public class Range
   {
     private int start_;
     private int end_;
@@ -29,12 +29,10 @@ namespace CenterSpace.NMath.Core
       Set( start, end, stride );
     }
 
-    public Range( int start, Position end ) : this( start, end, 1 ) { }
-
-    public Range( int start, Position end, int stride )
+    public Range( int start, Position end )
     {
       start_ = start;
-      stride_ = stride;
+      stride_ = 1;
       toEnd_ = true;
     }
 
@@ -58,11 +56,6 @@ namespace CenterSpace.NMath.Core
       int end = toEnd_ ? n - 1 : end_;
       int count = ( end - start_ ) / stride_ + 1;
       return new Slice( start_, Math.Max( count, 0 ), stride_ );
-    }
-
-    public object Clone()
-    {
-      return MemberwiseClone();
     }
   }
 }
