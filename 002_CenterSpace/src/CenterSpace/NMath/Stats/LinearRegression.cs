@@ -221,24 +221,6 @@ namespace CenterSpace.NMath.Stats
       return new LinearRegression( this );
     }
 
-    // Copies the data into a new backing matrix (ones in column 0 if addIntercept) and takes the
-    // views RegressionBase works on.
-    private void SetData( DoubleMatrix regressionMatrix, DoubleVector observations, bool addIntercept )
-    {
-      int firstCol = addIntercept ? 1 : 0;
-      regressionData_ = new DoubleMatrix( regressionMatrix.Rows, regressionMatrix.Cols + firstCol );
-      if( addIntercept )
-        regressionData_.Col( 0 ).Set( Slice.All, 1.0 );
-      if( regressionMatrix.Cols > 0 )
-        regressionData_[Slice.All, new Slice( firstCol, regressionMatrix.Cols )] = regressionMatrix;
-      regMatRowSlice_ = new Slice( 0, regressionData_.Rows );
-      regMatColSlice_ = new Slice( 0, regressionData_.Cols );
-      regressionMatrix_ = regressionData_[regMatRowSlice_, regMatColSlice_];
-      observationData_ = (DoubleVector)observations.Clone();
-      observations_ = observationData_[regMatRowSlice_];
-      hasIntercept_ = addIntercept;
-    }
-
     private IRegressionCalculation regressionCalculation_;
     private bool checkData_ = true;
   }

@@ -36,18 +36,7 @@ namespace CenterSpace.NMath.Stats
           + "equal to the number of observations.", predictorMatrix.Rows,
           predictorMatrix.Cols, observations.Length );
       }
-      int firstCol = addIntercept ? 1 : 0;
-      regressionData_ = new DoubleMatrix( predictorMatrix.Rows, predictorMatrix.Cols + firstCol );
-      if( addIntercept )
-        regressionData_.Col( 0 ).Set( Slice.All, 1.0 );
-      if( predictorMatrix.Cols > 0 )
-        regressionData_[Slice.All, new Slice( firstCol, predictorMatrix.Cols )] = predictorMatrix;
-      regMatRowSlice_ = new Slice( 0, regressionData_.Rows );
-      regMatColSlice_ = new Slice( 0, regressionData_.Cols );
-      regressionMatrix_ = regressionData_[regMatRowSlice_, regMatColSlice_];
-      observationData_ = (DoubleVector)observations.Clone();
-      observations_ = observationData_[regMatRowSlice_];
-      hasIntercept_ = addIntercept;
+      SetData( predictorMatrix, observations, addIntercept );
       parameterCalc_ = new ParameterCalc();
       RecalculateParameters();
     }
