@@ -43,12 +43,7 @@ namespace CenterSpace.NMath.Core
     /// <summary>The column sums.</summary>
     public static FloatVector Sum( FloatMatrix A )
     {
-      FloatVector r = new FloatVector( A.Cols );
-      for ( int j = 0; j < A.Cols; j++ )
-      {
-        r[j] = Sum( A.Col( j ) );
-      }
-      return r;
+      return ByColumn( A, Sum );
     }
 
     /// <summary>The running sums: element i is the sum of elements 0 to i.</summary>
@@ -142,12 +137,7 @@ namespace CenterSpace.NMath.Core
     /// <summary>The column variances, dividing by n.</summary>
     public static FloatVector Variance( FloatMatrix A )
     {
-      FloatVector r = new FloatVector( A.Cols );
-      for ( int j = 0; j < A.Cols; j++ )
-      {
-        r[j] = Variance( A.Col( j ) );
-      }
-      return r;
+      return ByColumn( A, Variance );
     }
 
     /// <summary>The variance of the elements that are not NaN, dividing by their count.</summary>
@@ -530,6 +520,16 @@ namespace CenterSpace.NMath.Core
     private static DoubleVector ByColumn( DoubleMatrix A, Func<DoubleVector, double> f )
     {
       DoubleVector r = new DoubleVector( A.Cols );
+      for ( int j = 0; j < A.Cols; j++ )
+      {
+        r[j] = f( A.Col( j ) );
+      }
+      return r;
+    }
+
+    private static FloatVector ByColumn( FloatMatrix A, Func<FloatVector, float> f )
+    {
+      FloatVector r = new FloatVector( A.Cols );
       for ( int j = 0; j < A.Cols; j++ )
       {
         r[j] = f( A.Col( j ) );
