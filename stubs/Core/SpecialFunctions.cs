@@ -4,7 +4,7 @@ using System;
 
 namespace CenterSpace.NMath.Core
 {
-  /// <summary>Gamma, beta, factorial and binomial functions.</summary>
+  /// <summary>Gamma, complementary error, beta, factorial and binomial functions.</summary>
   public static class SpecialFunctions
   {
     /// <summary>The natural logarithm of the gamma function, ln Γ(x).</summary>
@@ -19,6 +19,12 @@ namespace CenterSpace.NMath.Core
       // P(a, x) tends to 1 as x grows without bound.
       if ( Double.IsPositiveInfinity( x ) ) return 1.0;
       return MathNet.Numerics.SpecialFunctions.GammaLowerRegularized( a, x );
+    }
+
+    /// <summary>The complementary error function erfc(x) = 1 - erf(x).</summary>
+    public static double Erfc( double x )
+    {
+      return MathNet.Numerics.SpecialFunctions.Erfc( x );
     }
 
     /// <summary>The beta function B(a, b).</summary>

@@ -82,6 +82,31 @@ namespace Stats.Tests
       Assert.Equal( kurtosis, d.Kurtosis, 1e-9 );
     }
 
+    // Points off the plain formulas: the call, its value from the definition (or scipy where
+    // named), the tolerance.
+    public static TheoryData<Func<double>, double, double> EdgePoints = new()
+    {
+      // Binomial(10, 1/2) takes integers: P(X <= 2.5) = P(X <= 2) = (1 + 10 + 45) / 1024
+      { () => new BinomialDistribution( 10, 0.5 ).CDF( 2.5 ), 56.0 / 1024, 1e-9 },
+      // the smallest x with P(X <= x) >= P(X <= 2) is 2
+      { () => { var b = new BinomialDistribution( 10, 0.5 ); return b.InverseCDF( b.CDF( 2 ) ); }, 2, 0 },
+      // f = e^-z / (s (1 + e^-z)^2), z = 1499/2: e^-749.5 is below the smallest double
+      { () => new LogisticDistribution( 1, 2 ).PDF( 1500 ), 0, 0 },
+      // no mass below 0
+      { () => new LognormalDistribution( 0.5, 0.8 ).CDF( -1 ), 0, 0 },
+      { () => new WeibullDistribution( 2, 1.7 ).CDF( -1 ), 0, 0 },
+      // Phi(-9) = erfc(9 / sqrt 2) / 2 = 1.1285884e-19 (scipy norm.cdf)
+      { () => new NormalDistribution().CDF( -9 ), 1.1285884e-19, 1e-26 },
+      // scipy norm.ppf(1e-12) = -7.0344838
+      { () => new NormalDistribution().InverseCDF( 1e-12 ), -7.0344838, 1e-7 },
+    };
+
+    [Theory, MemberData( nameof( EdgePoints ) )]
+    public void ValueAtEdgePoint( Func<double> value, double expected, double tolerance )
+    {
+      Assert.Equal( expected, value(), tolerance );
+    }
+
     public static TheoryData<Func<object>> InvalidParameters = new()
     {
       () => new NormalDistribution( 0, 0 ),

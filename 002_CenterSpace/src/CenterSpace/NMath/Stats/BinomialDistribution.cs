@@ -129,7 +129,8 @@ namespace CenterSpace.NMath.Stats
       if (x == n_) return 1.0;
 
       // This uses P(X <= x) = 1 - I_p(x+1, n-x), which is only exact for integer x; a fractional x
-      // is passed through unfloored.
+      // is floored first, as P(X <= x) = P(X <= floor(x)).
+      x = Math.Floor(x);
       return 1 - SpecialFunctions.IncompleteBeta(x + 1, n_ - x, p_);
     }
 

@@ -120,9 +120,8 @@ namespace CenterSpace.NMath.Stats
     /// </returns>
     public override double PDF( double x )
     {
-      // For large (x-u)/s, Exp overflows to infinity and infinity/infinity returns NaN instead of
-      // a density near zero.
-      double pdfPart = Math.Exp( (x-loc_)/scale_ );
+      // The density is symmetric in x-u, so the exponent is kept <= 0 and Exp cannot overflow.
+      double pdfPart = Math.Exp( -Math.Abs( x-loc_ )/scale_ );
       return pdfPart / (scale_*Math.Pow((1+pdfPart),2) );
     }
 

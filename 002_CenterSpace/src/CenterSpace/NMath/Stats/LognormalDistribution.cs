@@ -137,8 +137,8 @@ namespace CenterSpace.NMath.Stats
     /// </returns> 
     public override double CDF( double x )
     {
-      // For x <= 0, Log gives NaN or negative infinity. At x = 0 the result works out to 0.5 +
-      // 0.5*erf(-inf) = 0.
+      // There is no mass at x <= 0, where Log gives NaN or negative infinity.
+      if ( x <= 0.0 ) return 0.0;
       double xNew = ( Math.Log( x ) - mu_ ) / sigmaRoot2_;
       return 0.5 + 0.5*errorFunction( xNew );
     }

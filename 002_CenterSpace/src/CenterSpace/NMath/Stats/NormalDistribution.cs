@@ -43,14 +43,13 @@ namespace CenterSpace.NMath.Stats
     }
 
     /// <summary>
-    /// The normal cumulative distribution function at x, 0.5 + 0.5 erf((x - mean)/sqrt(2 variance)),
-    /// with erf(z) = P(1/2, z^2) for z &gt;= 0.
+    /// The normal cumulative distribution function at x, 0.5 erfc(-(x - mean)/sqrt(2 variance)),
+    /// which keeps the lower tail.
     /// </summary>
     public override double CDF( double x )
     {
       double z = ( x - mean_ ) / Math.Sqrt( 2.0 * variance_ );
-      double erf = SpecialFunctions.IncompleteGamma( 0.5, z * z );
-      return z < 0.0 ? 0.5 - 0.5 * erf : 0.5 + 0.5 * erf;
+      return 0.5 * SpecialFunctions.Erfc( -z );
     }
 
     /// <summary>

@@ -332,6 +332,7 @@ namespace CenterSpace.NMath.Stats {
     /// <param name="x">The point at which the probability density is evaluated.</param>
     /// <returns>The probability that we will get a value less than x.</returns>
     public override double CDF(double x) {
+      if(x <= 0) { return 0.0; }
       double xScale = Math.Pow(x/scale_, shape_);
       return 1.0 - Math.Exp(-xScale);
     }
