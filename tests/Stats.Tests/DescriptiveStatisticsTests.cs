@@ -98,12 +98,13 @@ namespace Stats.Tests
       // Observed a = 2; two-sided sums the tables no more likely: (126 + 252 + 36) / 792; right tail: (252 + 36) / 792.
       Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6, HypothesisType.TwoSided ), 10 );
       Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6, HypothesisType.Right ), 10 );
-      // Without a type the tail is the one of the observed association: right when ad >= bc, else left
-      // (the columns swapped: P(a = k) = 36, 252, 378, 126, observed a = 1, left tail 36 + 252).
-      Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6 ), 10 );
-      Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 1, 2, 6, 3 ), 10 );
+      // Without a type the test is two-sided, whichever way the association runs
+      // (the columns swapped: P(a = k) = 36, 252, 378, 126, observed a = 1, 36 + 252 + 126).
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6 ), 10 );
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 1, 2, 6, 3 ), 10 );
       DataFrame table = new DataFrame().AddColumn( new DFIntColumn( "A", 2, 3 ) ).AddColumn( new DFIntColumn( "B", 1, 6 ) );
       Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( table, HypothesisType.TwoSided ), 10 );
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( table ), 10 );
       Assert.Throws<InvalidArgumentException>( () => StatsFunctions.FishersExactTest( -1, 1, 1, 1 ) );
 
       // No ties: 1 - 6 * sum d^2 / (n (n^2 - 1)) = 1 - 6 * 4 / 120.

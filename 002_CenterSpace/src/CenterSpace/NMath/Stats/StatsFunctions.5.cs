@@ -589,13 +589,7 @@ namespace CenterSpace.NMath.Stats
     /// <returns>Fisher's exact test statistic</returns>
     public static double FishersExactTest( int a, int b, int c, int d )
     {
-      // The direction of the one-sided test is chosen from the sign of ad - bc. The products are
-      // taken in double so that large counts cannot overflow int. Ties (ad == bc) go to the Right
-      // tail.
-      if (((double)a * (double)d) >= ((double)b * (double)c))
-        return FishersExactTest(a, b, c, d, HypothesisType.Right);
-      else
-        return FishersExactTest(a, b, c, d, HypothesisType.Left);
+      return FishersExactTest(a, b, c, d, HypothesisType.TwoSided);
     }
 
     /// <summary>
