@@ -41,6 +41,16 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void TrimmedMeanOfOneIsTheMedian()
+    {
+      // trim = 1 would drop everything from 1 2 3 4; the doc gives the median instead, (2 + 3) / 2.
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new double[] { 1, 2, 3, 4 }, 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new[] { 1, 2, 3, 4 }, 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new DoubleVector( 1, 2, 3, 4 ), 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new DFIntColumn( "n", 1, 2, 3, 4 ), 1.0 ) );
+    }
+
+    [Fact]
     public void CovarianceCorrelationAndRanks()
     {
       // Deviations x: -1.5 -0.5 0.5 1.5, y: -3 -1 0 4; cross sum 11, squares 5 and 26.

@@ -388,9 +388,7 @@ namespace CenterSpace.NMath.Stats
       int n = (int)Math.Floor( trim * data.Length / 2 );
 
       if ( n == 0 ) return Mean( data );
-      // n equals the length only when trim is 2 or more. trim=1 drops half from each end and does
-      // not reach this branch. For odd lengths it leaves one middle value.
-      if ( n == data.Length ) return Median( data );
+      if ( 2 * n >= data.Length ) return Median( data );
 
       DoubleVector vals = Sort( data );
       // Range ends are inclusive, so n..Length-n-1 keeps Length-2n values, the same set as the
@@ -405,7 +403,7 @@ namespace CenterSpace.NMath.Stats
       int n = (int)Math.Floor( trim * data.Length / 2 );
 
       if ( n == 0 ) return Mean( data );
-      if ( n == data.Length ) return Median( data );
+      if ( 2 * n >= data.Length ) return Median( data );
 
       double[] vals = Sort( data );
 
@@ -427,7 +425,7 @@ namespace CenterSpace.NMath.Stats
       int n = (int)Math.Floor( trim * data.Length / 2 );
 
       if ( n == 0 ) return Mean( data );
-      if ( n == data.Length ) return Median( data );
+      if ( 2 * n >= data.Length ) return Median( data );
 
       int[] vals = Sort( data );
 
@@ -451,7 +449,7 @@ namespace CenterSpace.NMath.Stats
       int n = (int)Math.Floor( trim * data.Count / 2 );
 
       if ( n == 0 ) return Mean( data );
-      if ( n == data.Count ) return Median( data );
+      if ( 2 * n >= data.Count ) return Median( data );
 
       double mean = 0;
       if ( data is DFNumericColumn )
