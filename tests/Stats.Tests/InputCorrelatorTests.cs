@@ -48,6 +48,20 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void ScoresAreShuffledByAnyPermutationNotOnlyCycles()
+    {
+      // With an identity target the output column is the score permutation itself, so input
+      // 0..4 lands as that permutation. A random permutation of 5 has no fixed point with
+      // probability 44/120, so all 40 columns lack one with probability (44/120)^40 < 1e-17;
+      // a shuffle that draws only cycles never leaves a fixed point.
+      var x = new DoubleMatrix( 5, 40 );
+      for ( int i = 0; i < 5; i++ )
+        for ( int j = 0; j < 40; j++ ) x[i, j] = i;
+      DoubleMatrix y = new InputVariableCorrelator( 5, DoubleMatrix.Identity( 40 ) ).GetCorrelatedInputs( x );
+      Assert.Contains( Enumerable.Range( 0, 5 ), i => Enumerable.Range( 0, 40 ).Any( j => y[i, j] == i ) );
+    }
+
+    [Fact]
     public void CorrelatorRejectsBadMatrices()
     {
       Assert.Throws<MatrixNotSquareException>( () => new InputVariableCorrelator( N, new DoubleMatrix( 3, 2 ) ) );

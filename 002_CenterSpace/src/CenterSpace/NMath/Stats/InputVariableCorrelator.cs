@@ -264,7 +264,7 @@ namespace CenterSpace.NMath.Stats {
     /// </summary>
     private void Shuffle(DoubleVector a) {
       for (int i = a.Length-1; i >= 1; --i) {
-	int j = UniformInteger(0, i);
+	int j = UniformInteger(0, i + 1);
 	double temp = a[j];
         a[j] = a[i];
 	a[i] = temp;
