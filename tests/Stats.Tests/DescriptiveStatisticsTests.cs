@@ -41,6 +41,16 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void TrimmedMeanOfOneIsTheMedian()
+    {
+      // trim = 1 would drop everything from 1 2 3 4; the doc gives the median instead, (2 + 3) / 2.
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new double[] { 1, 2, 3, 4 }, 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new[] { 1, 2, 3, 4 }, 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new DoubleVector( 1, 2, 3, 4 ), 1.0 ) );
+      Assert.Equal( 2.5, StatsFunctions.TrimmedMean( new DFIntColumn( "n", 1, 2, 3, 4 ), 1.0 ) );
+    }
+
+    [Fact]
     public void CovarianceCorrelationAndRanks()
     {
       // Deviations x: -1.5 -0.5 0.5 1.5, y: -3 -1 0 4; cross sum 11, squares 5 and 26.
@@ -98,12 +108,13 @@ namespace Stats.Tests
       // Observed a = 2; two-sided sums the tables no more likely: (126 + 252 + 36) / 792; right tail: (252 + 36) / 792.
       Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6, HypothesisType.TwoSided ), 10 );
       Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6, HypothesisType.Right ), 10 );
-      // Without a type the tail is the one of the observed association: right when ad >= bc, else left
-      // (the columns swapped: P(a = k) = 36, 252, 378, 126, observed a = 1, left tail 36 + 252).
-      Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6 ), 10 );
-      Assert.Equal( 288.0 / 792, StatsFunctions.FishersExactTest( 1, 2, 6, 3 ), 10 );
+      // Without a type the test is two-sided, whichever way the association runs
+      // (the columns swapped: P(a = k) = 36, 252, 378, 126, observed a = 1, 36 + 252 + 126).
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 2, 1, 3, 6 ), 10 );
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( 1, 2, 6, 3 ), 10 );
       DataFrame table = new DataFrame().AddColumn( new DFIntColumn( "A", 2, 3 ) ).AddColumn( new DFIntColumn( "B", 1, 6 ) );
       Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( table, HypothesisType.TwoSided ), 10 );
+      Assert.Equal( 414.0 / 792, StatsFunctions.FishersExactTest( table ), 10 );
       Assert.Throws<InvalidArgumentException>( () => StatsFunctions.FishersExactTest( -1, 1, 1, 1 ) );
 
       // No ties: 1 - 6 * sum d^2 / (n (n^2 - 1)) = 1 - 6 * 4 / 120.
