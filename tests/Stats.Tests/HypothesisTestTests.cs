@@ -155,6 +155,21 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void TwoSampleKSTestTiesAcrossSamples()
+    {
+      // {1, 1} against {1, 1, 1, 1, 2, 3, 4, 5}: after all the 1s the CDFs are 2/2 and 4/8, then only
+      // the second climbs, so D = 1/2 (the statistic of scipy's ks_2samp). Ne = 16/10, lambda =
+      // (sqrt(Ne) + 0.12 + 0.11/sqrt(Ne)) D = 0.735937; 2 sum (-1)^(j-1) exp(-2 j^2 lambda^2) = 0.650873.
+      double[] a = { 1, 1 }, b = { 1, 1, 1, 1, 2, 3, 4, 5 };
+      var test = new TwoSampleKSTest( a, b );
+      Assert.Equal( 0.5, test.Statistic, 1e-12 );
+      Assert.Equal( 0.650873, test.P, 1e-6 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new[] { 1, 1 }, new[] { 1, 1, 1, 1, 2, 3, 4, 5 } ).Statistic, 1e-12 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new DoubleVector( a ), new DoubleVector( b ) ).Statistic, 1e-12 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new DFNumericColumn( "a", a ), new DFNumericColumn( "b", b ) ).Statistic, 1e-12 );
+    }
+
+    [Fact]
     public void UnpairedTTests()
     {
       // Pooled: {1, 2, 3} and {3, 5, 7}, sp^2 = (2 + 8)/4, SEM = sqrt(5/3), t = -3/SEM, df = 4. For

@@ -361,7 +361,8 @@ namespace CenterSpace.NMath.Stats
         // also step the other one past the gap to be measured.
         bool step1 = done2 || (x1 <= x2 && !done1);
         bool step2 = done1 || (x2 <= x1 && !done2);
-        if (step1)
+        double x = step1 ? x1 : x2;
+        while (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -369,11 +370,12 @@ namespace CenterSpace.NMath.Stats
             i++;
           else
             done1 = true;
+          step1 = !done1 && d1[i] == x;
         }
 
-        // On a tie both branches run in the same pass, so equal values step both CDFs before the
-        // gap is measured. This avoids a false gap between tied points.
-        if (step2)
+        // Both loops step past every copy of the smallest value x in their sample, so a value
+        // tied within or across the samples is counted in full before the gap is measured.
+        while (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;
@@ -381,6 +383,7 @@ namespace CenterSpace.NMath.Stats
             j++;
           else
             done2 = true;
+          step2 = !done2 && d2[j] == x;
         }
 
         // The gap is taken after each step. The largest gap is the KS statistic, which always lies
@@ -432,11 +435,12 @@ namespace CenterSpace.NMath.Stats
         if (!done2)
           x2 = (double)d2[j];
 
-        // Same tie handling as the DoubleVector version. When x1 equals x2, both counters advance
-        // in one pass.
+        // Same tie handling as the DoubleVector version. Every copy of the smallest value, in
+        // both samples, is stepped past in one pass.
         bool step1 = done2 || (x1 <= x2 && !done1);
         bool step2 = done1 || (x2 <= x1 && !done2);
-        if (step1)
+        double x = step1 ? x1 : x2;
+        while (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -444,9 +448,10 @@ namespace CenterSpace.NMath.Stats
             i++;
           else
             done1 = true;
+          step1 = !done1 && d1[i] == x;
         }
 
-        if (step2)
+        while (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;
@@ -454,6 +459,7 @@ namespace CenterSpace.NMath.Stats
             j++;
           else
             done2 = true;
+          step2 = !done2 && d2[j] == x;
         }
 
         delta = Math.Abs(p2 - p1);
@@ -507,7 +513,8 @@ namespace CenterSpace.NMath.Stats
         // the same statistic.
         bool step1 = done2 || (x1 <= x2 && !done1);
         bool step2 = done1 || (x2 <= x1 && !done2);
-        if (step1)
+        double x = step1 ? x1 : x2;
+        while (step1)
         {
           count1++;
           cdf1 = (double)count1 / (double)N1_;
@@ -515,9 +522,10 @@ namespace CenterSpace.NMath.Stats
             index1++;
           else
             done1 = true;
+          step1 = !done1 && d1[index1] == x;
         }
 
-        if (step2)
+        while (step2)
         {
           count2++;
           cdf2 = (double)count2 / (double)N2_;
@@ -525,6 +533,7 @@ namespace CenterSpace.NMath.Stats
             index2++;
           else
             done2 = true;
+          step2 = !done2 && d2[index2] == x;
         }
 
         // Both CDFs reach 1 at the end, so the final gap is 0 and the maximum comes from an
@@ -580,7 +589,8 @@ namespace CenterSpace.NMath.Stats
         // comparison here.
         bool step1 = done2 || (x1 <= x2 && !done1);
         bool step2 = done1 || (x2 <= x1 && !done2);
-        if (step1)
+        double x = step1 ? x1 : x2;
+        while (step1)
         {
           i1++;
           p1 = (double)i1 / (double)N1_;
@@ -588,9 +598,10 @@ namespace CenterSpace.NMath.Stats
             i++;
           else
             done1 = true;
+          step1 = !done1 && d1[i] == x;
         }
 
-        if (step2)
+        while (step2)
         {
           i2++;
           p2 = (double)i2 / (double)N2_;
@@ -598,6 +609,7 @@ namespace CenterSpace.NMath.Stats
             j++;
           else
             done2 = true;
+          step2 = !done2 && d2[j] == x;
         }
 
         delta = Math.Abs(p2 - p1);
