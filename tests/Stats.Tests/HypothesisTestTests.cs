@@ -123,6 +123,18 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void WilcoxonSignedRankRecomputesWhenASettingChanges()
+    {
+      // Differences {1, -2, 3, 4, 5} as in WilcoxonSignedRankExact: left tail P(W <= 13) = 30/32.
+      var test = new WilcoxonSignedRankTest( new double[] { 2, 0, 5, 4, 6 }, new double[] { 1, 2, 2, 0, 1 }, 0.05, HypothesisType.TwoSided, true );
+      test.Type = HypothesisType.Left;
+      Assert.Equal( 30 / 32.0, test.P, 1e-12 );
+      // Normal approximation, left tail: z = (13 - 7.5 + 0.5) / sqrt(5*6*11/24) = 1.618080, Phi(z) = 0.947177.
+      test.ExactPValue = false;
+      Assert.Equal( 0.947177, test.P, 1e-6 );
+    }
+
+    [Fact]
     public void TwoSampleFTest()
     {
       // s1^2 = 2.5, s2^2 = 4: F = 0.625 on (4, 2) df. For 2 denominator df the CDF is

@@ -257,11 +257,21 @@ namespace CenterSpace.NMath.Stats
       /// </remarks>
       public double Alpha { get; set; }
 
+      // The non-zero differences of the last data, kept so that a new Type or ExactPValue
+      // recomputes LeftProbability.
+      private DoubleVector _differences;
+
+      private HypothesisType _hypothesisType;
       /// <summary>
       /// Gets or sets the null hypothesis type.
       /// </summary>
-      public HypothesisType Type { get; set; }
+      public HypothesisType Type
+      {
+         get { return _hypothesisType; }
+         set { _hypothesisType = value; if (_differences != null) GetVecDifIgnRa(_differences); }
+      }
 
+      private bool _computeExactPValue;
       /// <summary>
       /// Gets or sets whether or not to compute the exact p-value.
       /// </summary>
@@ -269,7 +279,11 @@ namespace CenterSpace.NMath.Stats
       /// If false, the p-value is computed using the normal approximation
       /// with continuity correction.
       /// </remarks>
-      public bool ExactPValue { get; set; }
+      public bool ExactPValue
+      {
+         get { return _computeExactPValue; }
+         set { _computeExactPValue = value; if (_differences != null) GetVecDifIgnRa(_differences); }
+      }
       
       /// <summary>
       /// Gets number of data pairs for which the random variable to be tested
@@ -375,7 +389,7 @@ namespace CenterSpace.NMath.Stats
       { 
          // Alpha and Type keep their current values. N, SignedRanks, Statistic and LeftProbability
          // are all recomputed from the new data.
-         ExactPValue = exactPValue;
+         _computeExactPValue = exactPValue;
 
          GetVecDifIgnRa(_compose_DoubleVector_from_2_DoubleVector(data1,data2));
       }
@@ -393,7 +407,7 @@ namespace CenterSpace.NMath.Stats
                           bool exactPValue )
       {
          // Alpha and Type keep their current values. All results are recomputed from the new data.
-         ExactPValue = exactPValue;
+         _computeExactPValue = exactPValue;
          
          GetVecDifIgnRa(_compose_DoubleVector_from_2_DoubleVector(data1,data2));
       }
@@ -411,7 +425,7 @@ namespace CenterSpace.NMath.Stats
                           bool exactPValue )
       {
          // Alpha and Type keep their current values. All results are recomputed from the new data.
-         ExactPValue = exactPValue;
+         _computeExactPValue = exactPValue;
 
          GetVecDifIgnRa(_compose_DoubleVector_from_2_DoubleVector(data1,data2));
       }
@@ -429,7 +443,7 @@ namespace CenterSpace.NMath.Stats
                           bool exactPValue )
       {
          // Alpha and Type keep their current values. All results are recomputed from the new data.
-         ExactPValue = exactPValue;
+         _computeExactPValue = exactPValue;
 
          GetVecDifIgnRa(_compose_DoubleVector_from_2_DoubleVector(data1,data2));
       }
@@ -454,8 +468,7 @@ namespace CenterSpace.NMath.Stats
 
           b.Append(enter);
           b.Append("Wilcoxon signed rank test");
-          // The label follows the current ExactPValue. If ExactPValue was changed after the last
-          // computation, the label may not describe how P was obtained.
+          // The label follows ExactPValue, which P was last computed with.
           b.Append(ExactPValue ? " (exact p-value)" : " (normal approximation with continuity correction)");
           b.Append(enter);
           b.Append("--------------------------------------------------------" + enter);
@@ -503,6 +516,7 @@ namespace CenterSpace.NMath.Stats
       /// both positive and negatives</param>
       void GetVecDifIgnRa(DoubleVector composedData)
       {
+         _differences = composedData;
          double temp = 0;
 
          // GetSignedRanks fills temp with the tie correction, so this call must come before
