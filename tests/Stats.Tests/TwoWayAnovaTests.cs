@@ -107,6 +107,17 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void TypeIIIFactorBParameterWithoutFullIncrementalSumsOfSquares()
+    {
+      // Effect coding on Unbalanced: b1's parameter is (m11 - m12 + m21 - m22) / 4 = -1.25 with
+      // variance MSE sum(1/n) / 16 = 3 (7/3) / 16 = 7/16 on 4 df; t^2 = 25/7, B's F in the table.
+      AnovaRegressionFactorParam b = new TwoWayAnovaTypeIII( Frame( Unbalanced ), 0, 1, 2, false ).FactorBRegressionFactorParameters[0];
+      Assert.Equal( -1.25, b.Value, 1e-9 );
+      Assert.Equal( Math.Sqrt( 7 / 16.0 ), b.StandardError, 1e-9 );
+      Assert.Equal( P1( 25 / 7.0, 4 ), b.TStatisticPValue( 0 ), 1e-7 );
+    }
+
+    [Fact]
     public void UnbalancedClassOnBalancedDataGivesTheBalancedTable()
     {
       // Same hand calculation as BalancedTwoWayAnova.

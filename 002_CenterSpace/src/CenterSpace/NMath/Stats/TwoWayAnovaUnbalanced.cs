@@ -576,15 +576,17 @@ namespace CenterSpace.NMath.Stats
          int i = 0;
          int paramNum = factorStartIndex;
 
-         // Residual sum of squares divided by rows minus columns plus one. This uses the full
-         // regression matrix dimensions.
-         double mse = NMathFunctions.Dot( resid, resid ) / ( regressionMatrix.Rows - regressionMatrix.Cols + 1 );
+         // Residual sum of squares over the residual degrees of freedom, rows minus columns of the
+         // full regression matrix.
+         int dof = regressionMatrix.Rows - regressionMatrix.Cols;
+         double mse = NMathFunctions.Dot( resid, resid ) / dof;
          double sdy = StatsFunctions.StandardDeviation( observations_ );
 
          for ( int j = 0; j < numParameters; j++ )
          {
-            // Read from the solver's covariance matrix at this parameter's diagonal position.
-            double paramSE = solver.CovarianceMatrix[paramNum, paramNum];
+            // The solver's covariance matrix is the unscaled (X'X)^-1, so the variance is mse
+            // times this parameter's diagonal entry.
+            double paramSE = mse * solver.CovarianceMatrix[paramNum, paramNum];
             // The spread of the coded column enters the standardized coefficient.
             double sdx = StatsFunctions.StandardDeviation( regressionMatrix.Col( paramNum ) );
             // Standardized coefficient: the raw coefficient scaled by the ratio of the predictor's
@@ -597,7 +599,7 @@ namespace CenterSpace.NMath.Stats
                                                              parameters[paramNum],
                                                              paramSE,
                                                              mse,
-                                                             numParameters,
+                                                             dof,
                                                              stdPartCorr );
             // Advances to the next parameter of this factor.
             paramNum++;
