@@ -118,6 +118,37 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void ParameterClonesCopyEveryField()
+    {
+      // Beta is value sd(column) / sd(Y). On Unbalanced the a1 and a1 x b1 columns are +1 five
+      // times and -1 three times (squared deviations 7.5), Y's squared deviations 43.875 + 12;
+      // the values are -1.75 and (3 - 5 - 6 + 9) / 4 = 0.25.
+      var anova = new TwoWayAnovaTypeIII( Frame( Unbalanced ), 0, 1, 2 );
+      double scale = Math.Sqrt( 7.5 / 55.875 );
+      Assert.Equal( -1.75 * scale, ( (AnovaRegressionFactorParam)anova.FactorARegressionFactorParameters[0].Clone() ).Beta, 1e-9 );
+      Assert.Equal( 0.25 * scale, ( (AnovaRegressionInteractionParam)anova.InteractionRegressionFactorParameters[0].Clone() ).Beta, 1e-9 );
+      Assert.Equal( -0.1511, ( (AnovaRegressionParameter)new AnovaRegressionParameter( 1, 2, 0.5, 3, 4, -0.1511 ).Clone() ).Beta );
+      // A subject parameter's copy keeps its factor name, level, encoding and beta, so it is
+      // Equals to the original.
+      AnovaRegressionSubjectParam subject = new TwoWayRanova( Frame( "t1|g1:2,4,6;t2|g1:4,8,6;t1|g2:5,7,9;t2|g2:9,9,15;" ), 0, 1, 2 ).RegressionSubjectParameters[0];
+      var copy = (AnovaRegressionSubjectParam)subject.Clone();
+      Assert.True( copy.Equals( subject ) );
+      Assert.Equal( new[] { subject.Encoding, subject.Beta }, new[] { copy.Encoding, copy.Beta } );
+    }
+
+    [Fact]
+    public void InteractionParameterHashIgnoresFactorOrder()
+    {
+      // Equals ignores the order of the two factors, so the hash must too: with the factor columns
+      // swapped, (A = a1, B = b1) becomes (B = b1, A = a1).
+      DataFrame data = Frame( Unbalanced );
+      AnovaRegressionInteractionParam ab = new TwoWayAnovaTypeIII( data, 0, 1, 2 ).InteractionRegressionFactorParameters[0];
+      AnovaRegressionInteractionParam ba = new TwoWayAnovaTypeIII( data, 1, 0, 2 ).InteractionRegressionFactorParameters[0];
+      Assert.True( ab.Equals( ba ) );
+      Assert.Equal( ab.GetHashCode(), ba.GetHashCode() );
+    }
+
+    [Fact]
     public void UnbalancedClassOnBalancedDataGivesTheBalancedTable()
     {
       // Same hand calculation as BalancedTwoWayAnova.

@@ -129,14 +129,15 @@ namespace CenterSpace.NMath.Stats {
     /// <returns>Deep copy of this instance.</returns>
     public new object Clone() {
       // This hides the base Clone rather than overriding it, so a call through a base-typed
-      // reference runs the base version and loses the factor fields. beta is not copied, and
-      // factorLevel_ is copied by reference.
+      // reference runs the base version and loses the factor fields. factorLevel_ is copied by
+      // reference.
       return new AnovaRegressionFactorParam() {
         paramIndex_ = paramIndex_,
         parameterValue_ = parameterValue_,
         degreesOfFreedom_ = degreesOfFreedom_,
         modelVariance_ = modelVariance_,
         parameterVariance_ = parameterVariance_,
+        beta_ = beta_,
         sumOfSquares_ = sumOfSquares_,
         factorName_ = factorName_,
         factorLevel_ = factorLevel_,

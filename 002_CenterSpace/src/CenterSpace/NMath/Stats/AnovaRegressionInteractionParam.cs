@@ -72,10 +72,9 @@ namespace CenterSpace.NMath.Stats {
     /// </summary>
     /// <returns>int hash value of this object.</returns>
     override public int GetHashCode() {
-      // The hash depends on the order of the factors, so two swapped pairs that Equals treats as
-      // equal can get different hash codes; hashed collections may then treat them as different
-      // keys.
-      return (factorAName_ + factorALevel_ + factorBName_ + factorBLevel_).GetHashCode();
+      // Each factor is hashed on its own and the two combined with XOR, so swapped pairs that
+      // Equals treats as equal get the same hash code.
+      return (factorAName_ + factorALevel_).GetHashCode() ^ (factorBName_ + factorBLevel_).GetHashCode();
     }
     /// <summary>
     /// Clone this instance. (deep copy).
@@ -90,6 +89,7 @@ namespace CenterSpace.NMath.Stats {
         degreesOfFreedom_ = degreesOfFreedom_,
         modelVariance_ = modelVariance_,
         parameterVariance_ = parameterVariance_,
+        beta_ = beta_,
         sumOfSquares_ = sumOfSquares_,
         factorAName_ = factorAName_,
         factorALevel_ = factorALevel_,

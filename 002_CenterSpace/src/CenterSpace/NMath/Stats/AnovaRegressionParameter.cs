@@ -56,14 +56,14 @@ namespace CenterSpace.NMath.Stats {
     /// </summary>
     /// <returns>Deep copy of this instance.</returns>
     new public object Clone() {
-      // Like the derived classes, this copy leaves out beta and any other base state not listed
-      // here, and hides the base Clone rather than overriding it.
+      // Like the derived classes, this copy hides the base Clone rather than overriding it.
       return new AnovaRegressionParameter() {
         paramIndex_ = paramIndex_,
         parameterValue_ = parameterValue_,
         degreesOfFreedom_ = degreesOfFreedom_,
         modelVariance_ = modelVariance_,
         parameterVariance_ = parameterVariance_,
+        beta_ = beta_,
         sumOfSquares_ = sumOfSquares_
       };
     }

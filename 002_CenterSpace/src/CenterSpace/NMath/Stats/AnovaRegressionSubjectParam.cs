@@ -89,15 +89,18 @@ namespace CenterSpace.NMath.Stats {
 		/// </summary>
 		/// <returns>object</returns>
 		public new object Clone() {
-			// The copy sets the numeric fields and the subject number only; factor name, factor
-			// level and regression are left at their defaults.
+			// The factor level is copied by reference, so the copy is Equals to this instance.
 			var ret = new AnovaRegressionSubjectParam() {
 				paramIndex_ = paramIndex_,
 				parameterValue_ = parameterValue_,
 				degreesOfFreedom_ = degreesOfFreedom_,
 				modelVariance_ = modelVariance_,
 				parameterVariance_ = parameterVariance_,
+				beta_ = beta_,
 				sumOfSquares_ = sumOfSquares_,
+				factorName_ = factorName_,
+				factorLevel_ = factorLevel_,
+				encoding_ = encoding_,
 				subjectNumber_ = subjectNumber_
 			};
 
