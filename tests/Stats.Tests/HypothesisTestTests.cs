@@ -123,6 +123,18 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void WilcoxonSignedRankRecomputesWhenASettingChanges()
+    {
+      // Differences {1, -2, 3, 4, 5} as in WilcoxonSignedRankExact: left tail P(W <= 13) = 30/32.
+      var test = new WilcoxonSignedRankTest( new double[] { 2, 0, 5, 4, 6 }, new double[] { 1, 2, 2, 0, 1 }, 0.05, HypothesisType.TwoSided, true );
+      test.Type = HypothesisType.Left;
+      Assert.Equal( 30 / 32.0, test.P, 1e-12 );
+      // Normal approximation, left tail: z = (13 - 7.5 + 0.5) / sqrt(5*6*11/24) = 1.618080, Phi(z) = 0.947177.
+      test.ExactPValue = false;
+      Assert.Equal( 0.947177, test.P, 1e-6 );
+    }
+
+    [Fact]
     public void TwoSampleFTest()
     {
       // s1^2 = 2.5, s2^2 = 4: F = 0.625 on (4, 2) df. For 2 denominator df the CDF is
@@ -152,6 +164,21 @@ namespace Stats.Tests
       // {1, 5} against {2}: after 2 the CDFs are 1/2 and 1, after 5 both are 1, so D = 1/2.
       Assert.Equal( 0.5, new TwoSampleKSTest( new[] { 1, 5 }, new[] { 2 } ).Statistic, 1e-12 );
       Assert.Throws<InvalidArgumentException>( () => new TwoSampleKSTest( new double[0], b ) );
+    }
+
+    [Fact]
+    public void TwoSampleKSTestTiesAcrossSamples()
+    {
+      // {1, 1} against {1, 1, 1, 1, 2, 3, 4, 5}: after all the 1s the CDFs are 2/2 and 4/8, then only
+      // the second climbs, so D = 1/2 (the statistic of scipy's ks_2samp). Ne = 16/10, lambda =
+      // (sqrt(Ne) + 0.12 + 0.11/sqrt(Ne)) D = 0.735937; 2 sum (-1)^(j-1) exp(-2 j^2 lambda^2) = 0.650873.
+      double[] a = { 1, 1 }, b = { 1, 1, 1, 1, 2, 3, 4, 5 };
+      var test = new TwoSampleKSTest( a, b );
+      Assert.Equal( 0.5, test.Statistic, 1e-12 );
+      Assert.Equal( 0.650873, test.P, 1e-6 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new[] { 1, 1 }, new[] { 1, 1, 1, 1, 2, 3, 4, 5 } ).Statistic, 1e-12 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new DoubleVector( a ), new DoubleVector( b ) ).Statistic, 1e-12 );
+      Assert.Equal( 0.5, new TwoSampleKSTest( new DFNumericColumn( "a", a ), new DFNumericColumn( "b", b ) ).Statistic, 1e-12 );
     }
 
     [Fact]
