@@ -87,6 +87,18 @@ namespace Stats.Tests
       Assert.Equal( 74, anova.ResidualSumOfSquares, 1e-9 );
     }
 
+    [Fact]
+    public void SvdCalculationCloneKeepsTolerance()
+    {
+      // The clone truncates the same zero singular value, so it refits the least-norm (10, 0.4, 0.8).
+      var x1Twice = Array.ConvertAll( X1, v => 2 * v );
+      var svd = new SVDRegressionCalculation() { Tolerance = 1e-8 };
+      var clone = (LinearRegression)new LinearRegression( Columns( X1, x1Twice ), Y(), svd, true ).Clone();
+      clone.RecalculateParameters();
+      Assert.Equal( 0.4, clone.Parameters[1], 1e-10 );
+      Assert.Equal( 0.8, clone.Parameters[2], 1e-10 );
+    }
+
     // x = (1, 2, 3), y = (1, 3, 2). With intercept: b = (1, 1/2), fitted (1.5, 2, 2.5), SS about
     // the mean 0.5 and residual SS 1.5. Without: b = sum xy / sum x^2 = 13/14, SS about zero
     // b^2 14 = 169/14, residual SS 14 - 169/14, model df 1 (no intercept to take off).
