@@ -160,6 +160,29 @@ namespace Stats.Tests
       Assert.Equal( Math.Log( 16 ), bc.TransformedData[4], 1e-3 );
     }
 
+    [Fact]
+    public void BoxCoxGridSearchTakesTheGivenStep()
+    {
+      // L(lambda) = L(-lambda) here and falls with |lambda| (by the formula: L(0.2) = -7.461,
+      // L(-0.3) = -7.549), so on the grid -1.3, -0.8, -0.3, 0.2, 0.7, ... the best point is 0.2.
+      var bc = new BoxCox( new DoubleVector( 1.0, 2, 4, 8, 16 ), -1.3, 2, 0.5 );
+      Assert.Equal( 0.2, bc.Lambda, 1e-12 );
+      Assert.Equal( ( Math.Pow( 16, 0.2 ) - 1 ) / 0.2, bc.TransformedData[4], 1e-12 );
+    }
+
+    [Fact]
+    public void BoxCoxTransformedDataUsesTheSearchEpsilon()
+    {
+      // Within the given epsilon the lambda found is taken as 0, so the data are transformed by ln x:
+      // 0.2 on the grid above with epsilon 0.25; the likelihood is flat on (-0.5, 0.5) with epsilon 0.5.
+      var data = new DoubleVector( 1.0, 2, 4, 8, 16 );
+      var grid = new BoxCox( data, new Interval( -1.3, 2, Interval.Type.Closed ), 0.5, 0.25 );
+      Assert.Equal( Math.Log( 16 ), grid.TransformedData[4], 1e-12 );
+      var brent = new BoxCox( data, new Interval( -2, 2, Interval.Type.Closed ), 0.5 );
+      Assert.InRange( brent.Lambda, -0.5, 0.5 );
+      Assert.Equal( Math.Log( 16 ), brent.TransformedData[4], 1e-12 );
+    }
+
     [Theory]
     [InlineData( 0.0 )]
     [InlineData( -1.0 )]

@@ -326,9 +326,8 @@ namespace CenterSpace.NMath.Stats
         // Re-evaluate regression matrix
         regressionMatrix_ = regressionData_[regMatRowSlice_, regMatColSlice_];
 
-        // Unlike the other mutators, this does not recalculate the parameters; callers must do so
-        // if needed.
         hasIntercept_ = true;
+        RecalculateParameters();
       }
     }
 
@@ -442,8 +441,8 @@ namespace CenterSpace.NMath.Stats
         // re-evaluate regression matrix
         regressionMatrix_ = regressionData_[regMatRowSlice_, regMatColSlice_];
 
-        // Like adding the intercept, this does not recalculate the parameters.
         hasIntercept_ = false;
+        RecalculateParameters();
       }
     }
 
