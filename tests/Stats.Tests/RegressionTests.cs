@@ -117,6 +117,22 @@ namespace Stats.Tests
       Assert.Equal( errorDf, anova.ErrorDegreesOfFreedom );
     }
 
+    // Adding or removing the intercept refits the same data as above: (1, 1/2) with it, 13/14 without.
+    [Theory]
+    [InlineData( false, new double[] { 1, 0.5 } )]
+    [InlineData( true, new double[] { 13.0 / 14 } )]
+    public void AddingOrRemovingTheInterceptRefits( bool intercept, double[] expected )
+    {
+      var lr = new LinearRegression( Columns( new double[] { 1, 2, 3 } ), new DoubleVector( 1.0, 3, 2 ), intercept );
+      if( intercept )
+        lr.RemoveInterceptParameter();
+      else
+        lr.AddInterceptParameter();
+      Assert.Equal( expected.Length, lr.Parameters.Length );
+      for( int i = 0; i < expected.Length; i++ )
+        Assert.Equal( expected[i], lr.Parameters[i], 1e-12 );
+    }
+
     [Fact]
     public void SizeMismatchAndFailedCalculation()
     {

@@ -73,6 +73,7 @@ namespace CenterSpace.NMath.Stats
       // first calculate the var to boxcox
       lambda_ = bestLambda( data, lambdaInterval, 
         stepSize, epsilon );
+      tData_ = Transform( data, lambda_, lambdaEpsilon_ );
     }
 
     /// <summary>
@@ -96,9 +97,8 @@ namespace CenterSpace.NMath.Stats
     {
       interval_ = new Interval( minLambda, maxLambda, Interval.Type.Closed );
 
-      // This overload never fills tData_, so TransformedData stays null; stepSize is not passed on
-      // and the step is derived from the interval width instead.
-      lambda_ = bestLambda( data, interval_, lambdaEpsilon_ );
+      lambda_ = bestLambda( data, interval_, stepSize, lambdaEpsilon_ );
+      tData_ = Transform( data, lambda_, lambdaEpsilon_ );
     }
 
     /// <summary>
@@ -181,9 +181,7 @@ namespace CenterSpace.NMath.Stats
         lambda_ = bestLambda( data, interval_, lambdaEpsilon_ );
       }
 
-      // Transformed with the default epsilon, not lambdaEpsilon_, so a lambda between the two
-      // epsilons is treated differently here than during the search.
-      tData_ = Transform( data, lambda_ );
+      tData_ = Transform( data, lambda_, lambdaEpsilon_ );
     }
 
     #endregion
