@@ -217,17 +217,6 @@ namespace CenterSpace.NMath.Core
       return "[" + String.Join( " ", ToArray() ) + "]";
     }
 
-    /// <summary>A hash of the element values, so views of equal values hash alike.</summary>
-    public override int GetHashCode()
-    {
-      int hash = length_;
-      for ( int i = 0; i < length_; i++ )
-      {
-        hash = hash * 31 + this[i].GetHashCode();
-      }
-      return hash;
-    }
-
     #region Element-wise arithmetic
 
     private static DoubleVector Combine( DoubleVector a, DoubleVector b, Func<double, double, double> f )

@@ -15,13 +15,13 @@ namespace Stats.Tests
     static readonly double[] Xs = { -2, -1, 1, 2 };
     static readonly int[] Positives = { 4, 3, 12, 11 };
 
-    static LogisticRegression<TrustRegionParameterCalc> Fit()
+    static LogisticRegression<TrustRegionParameterCalc> Fit( double shift = 0 )
     {
       var x = new DoubleMatrix( 60, 1 );
       var y = new DoubleVector( 60 );
       for( int i = 0; i < 60; i++ )
       {
-        x[i, 0] = Xs[i / 15];
+        x[i, 0] = Xs[i / 15] + shift * ( i % 3 );
         y[i] = i % 15 < Positives[i / 15] ? 1 : 0;
       }
       return new LogisticRegression<TrustRegionParameterCalc>( x, y, true );
@@ -101,6 +101,16 @@ namespace Stats.Tests
       Assert.Equal( 8.0 / 30, sized.Groups[0].AverageEstimatedProbability, 1e-7 );
       Assert.Equal( h, sized.Value, 1e-6 );
       Assert.Equal( Erfc( Math.Sqrt( h / 2 ) ), sized.PValue, 1e-6 );
+    }
+
+    [Fact]
+    public void RowsEqualWithinTheToleranceShareOnePattern()
+    {
+      // Shifts of 1e-9 and 2e-9 are far inside the relative 1e-6 tolerance (|x| >= 1): still the
+      // four patterns and the Pearson value of the test above.
+      var pearson = new LogisticRegressionFitAnalysis<TrustRegionParameterCalc>( Fit( 1e-9 ) ).PearsonStatistic();
+      Assert.Equal( 4, pearson.NumberCovariatePatterns );
+      Assert.Equal( 2 * ( 1 / 2.4 + 1.2 ), pearson.Value, 1e-6 );
     }
 
     [Fact]

@@ -840,13 +840,11 @@ namespace CenterSpace.NMath.Stats
       }
 
       /// <summary>
-      /// Hashing the vector object itself means rows the tolerance treats as equal can hash
-      /// differently and fall into different buckets, so grouping depends on that hash agreeing for
-      /// equal rows.
+      /// Only the length is hashed, as rows equal within the tolerance may differ in every entry.
       /// </summary>
       public int GetHashCode(DoubleVector obj)
       {
-        return obj.GetHashCode();
+        return obj.Length;
       }
       #endregion
 
