@@ -87,6 +87,18 @@ namespace Stats.Tests
       Assert.Equal( 74, anova.ResidualSumOfSquares, 1e-9 );
     }
 
+    [Fact]
+    public void SvdCalculationCloneKeepsTolerance()
+    {
+      // The clone truncates the same zero singular value, so it refits the least-norm (10, 0.4, 0.8).
+      var x1Twice = Array.ConvertAll( X1, v => 2 * v );
+      var svd = new SVDRegressionCalculation() { Tolerance = 1e-8 };
+      var clone = (LinearRegression)new LinearRegression( Columns( X1, x1Twice ), Y(), svd, true ).Clone();
+      clone.RecalculateParameters();
+      Assert.Equal( 0.4, clone.Parameters[1], 1e-10 );
+      Assert.Equal( 0.8, clone.Parameters[2], 1e-10 );
+    }
+
     // x = (1, 2, 3), y = (1, 3, 2). With intercept: b = (1, 1/2), fitted (1.5, 2, 2.5), SS about
     // the mean 0.5 and residual SS 1.5. Without: b = sum xy / sum x^2 = 13/14, SS about zero
     // b^2 14 = 169/14, residual SS 14 - 169/14, model df 1 (no intercept to take off).
@@ -103,6 +115,22 @@ namespace Stats.Tests
       Assert.Equal( residualSS, anova.ResidualSumOfSquares, 1e-12 );
       Assert.Equal( modelDf, anova.ModelDegreesOfFreedom );
       Assert.Equal( errorDf, anova.ErrorDegreesOfFreedom );
+    }
+
+    // Adding or removing the intercept refits the same data as above: (1, 1/2) with it, 13/14 without.
+    [Theory]
+    [InlineData( false, new double[] { 1, 0.5 } )]
+    [InlineData( true, new double[] { 13.0 / 14 } )]
+    public void AddingOrRemovingTheInterceptRefits( bool intercept, double[] expected )
+    {
+      var lr = new LinearRegression( Columns( new double[] { 1, 2, 3 } ), new DoubleVector( 1.0, 3, 2 ), intercept );
+      if( intercept )
+        lr.RemoveInterceptParameter();
+      else
+        lr.AddInterceptParameter();
+      Assert.Equal( expected.Length, lr.Parameters.Length );
+      for( int i = 0; i < expected.Length; i++ )
+        Assert.Equal( expected[i], lr.Parameters[i], 1e-12 );
     }
 
     [Fact]
@@ -146,6 +174,29 @@ namespace Stats.Tests
       var bc = new BoxCox( new DoubleVector( 1.0, 2, 4, 8, 16 ) );
       Assert.Equal( 0, bc.Lambda, 1e-4 );
       Assert.Equal( Math.Log( 16 ), bc.TransformedData[4], 1e-3 );
+    }
+
+    [Fact]
+    public void BoxCoxGridSearchTakesTheGivenStep()
+    {
+      // L(lambda) = L(-lambda) here and falls with |lambda| (by the formula: L(0.2) = -7.461,
+      // L(-0.3) = -7.549), so on the grid -1.3, -0.8, -0.3, 0.2, 0.7, ... the best point is 0.2.
+      var bc = new BoxCox( new DoubleVector( 1.0, 2, 4, 8, 16 ), -1.3, 2, 0.5 );
+      Assert.Equal( 0.2, bc.Lambda, 1e-12 );
+      Assert.Equal( ( Math.Pow( 16, 0.2 ) - 1 ) / 0.2, bc.TransformedData[4], 1e-12 );
+    }
+
+    [Fact]
+    public void BoxCoxTransformedDataUsesTheSearchEpsilon()
+    {
+      // Within the given epsilon the lambda found is taken as 0, so the data are transformed by ln x:
+      // 0.2 on the grid above with epsilon 0.25; the likelihood is flat on (-0.5, 0.5) with epsilon 0.5.
+      var data = new DoubleVector( 1.0, 2, 4, 8, 16 );
+      var grid = new BoxCox( data, new Interval( -1.3, 2, Interval.Type.Closed ), 0.5, 0.25 );
+      Assert.Equal( Math.Log( 16 ), grid.TransformedData[4], 1e-12 );
+      var brent = new BoxCox( data, new Interval( -2, 2, Interval.Type.Closed ), 0.5 );
+      Assert.InRange( brent.Lambda, -0.5, 0.5 );
+      Assert.Equal( Math.Log( 16 ), brent.TransformedData[4], 1e-12 );
     }
 
     [Theory]
