@@ -135,6 +135,46 @@ namespace Stats.Tests
       Assert.Equal( new[] { 2.0, 2 }, first.WithinSumOfSquares.ToArray() );
     }
 
+    // Three groups of points in the plane, 18 in all.
+    static readonly DoubleMatrix Groups = new DoubleMatrix( new double[,] {
+      { 0.6, 1.2 }, { 1.4, 0.7 }, { 1.1, 1.6 }, { 0.8, 0.5 }, { 1.7, 1.3 }, { 5.6, 2.4 }, { 6.3, 1.5 },
+      { 6.8, 2.6 }, { 5.9, 1.1 }, { 6.1, 2.9 }, { 2.5, 7.4 }, { 3.4, 6.6 }, { 3.1, 7.9 }, { 2.7, 6.8 },
+      { 3.8, 7.2 }, { 3.6, 3.9 }, { 4.4, 2.2 }, { 2.2, 4.6 } } );
+
+    // The transfer stages stop only at a local optimum: with the centers and sizes recomputed from
+    // the memberships, each object x is nearest its own center cA, and moving it from A (size a) to
+    // any B (size b) would not lower the total within sum of squares:
+    // b/(b+1)|x-cB|^2 >= a/(a-1)|x-cA|^2.
+    [Theory]
+    [InlineData( 1 )]
+    [InlineData( 8 )]
+    public void RandomStartsEndWhereNoSingleTransferLowersTheSum( int seed )
+    {
+      int[] c = new KMeansClustering( Groups ).Cluster( 3, new RandGenMTwist( seed ) ).Clusters;
+      int[] n = new int[3];
+      var centers = new double[3, 2];
+      for ( int i = 0; i < c.Length; i++ )
+      {
+        n[c[i]]++;
+        centers[c[i], 0] += Groups[i, 0];
+        centers[c[i], 1] += Groups[i, 1];
+      }
+      Func<int, int, double> dist = ( i, j ) =>
+        Math.Pow( Groups[i, 0] - centers[j, 0] / n[j], 2 ) + Math.Pow( Groups[i, 1] - centers[j, 1] / n[j], 2 );
+      for ( int i = 0; i < c.Length; i++ )
+      {
+        int a = c[i];
+        for ( int b = 0; b < 3; b++ )
+        {
+          if ( b == a ) continue;
+          Assert.True( dist( i, b ) >= dist( i, a ), $"object {i} is nearer center {b}" );
+          if ( n[a] > 1 )
+            Assert.True( n[b] / ( n[b] + 1.0 ) * dist( i, b ) >= n[a] / ( n[a] - 1.0 ) * dist( i, a ),
+              $"moving {i} to {b} lowers the sum" );
+        }
+      }
+    }
+
     [Fact]
     public void OneClusterIsTheMeanOfAll()
     {

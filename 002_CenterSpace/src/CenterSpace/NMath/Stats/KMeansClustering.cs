@@ -970,6 +970,9 @@ namespace CenterSpace.NMath.Stats
       int[] indc = new int[finalCenters_.Rows];
       DoubleVector r1 = new DoubleVector( finalCenters_.Rows );
       DoubleVector r2 = new DoubleVector( finalCenters_.Rows );
+      // The removal costs and the live set are kept across the transfer stages.
+      double[] removalCost = new double[data_.Rows];
+      int[] live = new int[finalCenters_.Rows];
 
       double[] distances = new double[2];
 
@@ -1062,7 +1065,8 @@ namespace CenterSpace.NMath.Stats
       {
         // qtran runs before optra, as in the Hartigan-Wong method. num counts consecutive objects
         // checked without a move; a full count means a pass changed nothing.
-        qtran( ref cIndex, r1, r2, ref ic1indc, ref num, ref IC2, ref indc, rAll );
+        qtran( ref cIndex, r1, r2, ref ic1indc, ref num, ref IC2, ref indc, rAll, removalCost,
+          live );
 
         // Stops once a whole pass moves no object.
         if ( num == data_.Rows )
@@ -1070,7 +1074,7 @@ namespace CenterSpace.NMath.Stats
           break;
         }
 
-        optra( ref cIndex, r1, r2, ref ic1indc, ref num, ref IC2, ref indc, rAll );
+        optra( ref cIndex, r1, r2, ref ic1indc, ref num, ref IC2, ref indc, rAll, removalCost );
 
         // With two clusters a single round of transfers is taken as final and the loop ends.
         if ( finalCenters_.Rows == 2 )
@@ -1113,7 +1117,7 @@ namespace CenterSpace.NMath.Stats
     }
 
     private void qtran( ref int[] IC1, DoubleVector r1, DoubleVector r2, ref bool[] ic1ndc,
-      ref int num, ref int[] IC2, ref int[] indc, Slice rAll )
+      ref int num, ref int[] IC2, ref int[] indc, Slice rAll, double[] temp, int[] live )
     {
       int l1, l2, l;
       int icoun;
@@ -1122,9 +1126,7 @@ namespace CenterSpace.NMath.Stats
       double av1, av2;
       double f, rr;
 
-      double[] temp = new double[data_.Rows];
       double[] distances = new double[2];
-      int[] live = new int[finalCenters_.Rows];
 
       for ( int ii = 0; ii < finalCenters_.Rows; ii++ )
       {
@@ -1132,7 +1134,7 @@ namespace CenterSpace.NMath.Stats
         {
           // A cluster that changed in the last pass stays live past every object index in this
           // pass.
-          live[ii] = data_.Rows + 1;
+          live[ii] = data_.Rows;
         }
       }
 
@@ -1166,9 +1168,8 @@ namespace CenterSpace.NMath.Stats
           f = ( data_[ii, rAll] - finalCenters_[l2, rAll] ).TwoNormSquared() * r2[l2];
           for ( icoun = 0; icoun < finalCenters_.Rows; icoun++ )
           {
-            // Other centers are tested only when the object's own cluster or its second choice is
-            // still live.
-            if ( ( live[l1] > ii ) || ( live[l2] > ii ) )
+            // A center is tested only when the object's own cluster or that center is still live.
+            if ( ( live[l1] > ii ) || ( live[icoun] > ii ) )
             {
               if ( ( l1 != icoun ) && ( l != icoun ) )
               {
@@ -1198,8 +1199,9 @@ namespace CenterSpace.NMath.Stats
             num = 0;
             live[l1] = data_.Rows + ii;
             live[l2] = data_.Rows + ii;
-            indc[l1] = ii;
-            indc[l2] = ii;
+            // Steps count from 1, so 0 still reads as not changed in this stage.
+            indc[l1] = ii + 1;
+            indc[l2] = ii + 1;
             av1 = sizes_[l1];
             alst = av1 - 1;
             av2 = sizes_[l2];
@@ -1231,15 +1233,16 @@ namespace CenterSpace.NMath.Stats
       }
 
       // Clearing the changed flags only after a full pass means the next pass treats as live only
-      // the clusters that optra marks.
+      // the clusters that optra marks; a move in this pass keeps its cluster live up to that object.
       for ( int ii = 0; ii < ic1ndc.Length; ii++ )
       {
         ic1ndc[ii] = false;
+        live[ii] = live[ii] - data_.Rows;
       }
     }
 
     private void optra( ref int[] IC1, DoubleVector r1, DoubleVector r2, ref bool[] ic1ndc,
-      ref int num, ref int[] IC2, ref int[] indc, Slice rAll )
+      ref int num, ref int[] IC2, ref int[] indc, Slice rAll, double[] d )
     {
       int it = 0, nc = 0;
       int l1, l2;
@@ -1248,7 +1251,6 @@ namespace CenterSpace.NMath.Stats
       double alt;
       double av1, av2;
 
-      double[] d = new double[data_.Rows];
       double[] distances = new double[2];
 
       while ( true )
