@@ -35,8 +35,8 @@ namespace Stats.Tests
     [Theory]
     [InlineData( "SingleFunction", 3.0, 6.0 )]                  // min
     [InlineData( "CompleteFunction", 4.0, 10.0 )]               // max
-    [InlineData( "UnweightedAverageFunction", 3.5, 7.75 )]      // (Drp + Drq) / 2: (6 + 9.5) / 2
-    [InlineData( "WeightedAverageFunction", 3.5, 25.0 / 3 )]    // size-weighted: (6 + 2 * 9.5) / 3
+    [InlineData( "UnweightedAverageFunction", 3.5, 25.0 / 3 )]  // UPGMA, size-weighted: (6 + 2 * 9.5) / 3
+    [InlineData( "WeightedAverageFunction", 3.5, 7.75 )]        // WPGMA, (Drp + Drq) / 2: (6 + 9.5) / 2
     [InlineData( "MedianFunction", 3.25, 6.8125 )]              // 3 + 4.625 - 3.25 / 4
     [InlineData( "CentroidFunction", 3.25, 67.0 / 9 )]          // 6/3 + 2 * 9.25/3 - 2/9 * 3.25
     [InlineData( "WardFunction", 13.0 / 3, 67.0 / 6 )]          // (2*4 + 2*3 - 1)/3; 6/2 + 3/4 * 37/3 - 1/4 * 13/3

@@ -86,8 +86,12 @@ namespace CenterSpace.NMath.Stats
     public static double UnweightedAverageLinkage( double Drp, double Drq, double Dpq,
       double Nr, double Np, double Nq)
     {
-      // This is the plain mean of the two distances and ignores every cluster size.
-      return (Drp+Drq)/2.0;
+      // These weights are proportional to the sizes of p and q. With Np=1 and Nq=3 they are 0.25
+      // and 0.75, so Drp=2 and Drq=6 give 5.
+      double ap = Np/(Np+Nq);
+      double aq = Nq/(Np+Nq);
+      double b = 0;
+      return ap*Drp + aq*Drq + b*Dpq;
     }
 
     /// <summary>
@@ -96,12 +100,8 @@ namespace CenterSpace.NMath.Stats
     public static double WeightedAverageLinkage( double Drp, double Drq, double Dpq,
       double Nr, double Np, double Nq )
     {
-      // These weights are proportional to the sizes of p and q. With Np=1 and Nq=3 they are 0.25
-      // and 0.75, so Drp=2 and Drq=6 give 5.
-      double ap = Np/(Np+Nq);
-      double aq = Nq/(Np+Nq);
-      double b = 0;
-      return ap*Drp + aq*Drq + b*Dpq;
+      // This is the plain mean of the two distances and ignores every cluster size.
+      return (Drp+Drq)/2.0;
     }
 
     /// <summary>
