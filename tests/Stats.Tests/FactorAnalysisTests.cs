@@ -122,6 +122,21 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void CovarianceScoresUseTheStandardizedCases()
+    {
+      // Data() shifted by 10, 20, 30, 40: the same covariance 16 R, so the rescaled loadings are F
+      // and the regression scores are Z R^-1 F with Z the standardized cases: column means 0 and
+      // covariance F' R^-1 F = I, as for principal components.
+      DoubleMatrix data = Data();
+      for ( int j = 0; j < 4; j++ ) data.Col( j ).Transform( x => x + 10 * ( j + 1 ) );
+      var fa = new FactorAnalysisCovariance<PCFactorExtraction, NoRotation>( data,
+        new PCFactorExtraction( NumberOfFactors.FixedNumber( 2 ) ) );
+      DoubleMatrix scores = fa.FactorScores();
+      for ( int j = 0; j < 2; j++ ) Assert.Equal( 0, NMathFunctions.Mean( scores.Col( j ) ), 10 );
+      AssertClose( new double[,] { { 1, 0 }, { 0, 1 } }, NMathFunctions.TransposeProduct( scores, scores ) / 7 );
+    }
+
+    [Fact]
     public void FromCorrelationAndCovarianceMatrices()
     {
       // the correlation matrix gives the loadings F of the data-based analysis

@@ -415,9 +415,11 @@ namespace CenterSpace.NMath.Stats
     ///
     public DoubleMatrix FactorScores( IFactorScores compMethod )
     {
-      // Scores are the case rows multiplied by the coefficient matrix. The result has one row per
-      // case and one column per retained factor.
-      return NMathFunctions.Product( CaseData, FactorScoreCoefficients( compMethod ) );
+      // Scores are the standardized case rows multiplied by the coefficient matrix. The result has
+      // one row per case and one column per retained factor.
+      return NMathFunctions.Product(
+        DoubleFactorAnalysis<Extraction, Rotation>.StandardizeData( caseData_, bias_ ),
+        FactorScoreCoefficients( compMethod ) );
     }
 
     /// <summary>
