@@ -141,6 +141,31 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void ScaledJackknifeScalesEachTestSetLikeItsTrainingSet()
+    {
+      // Definition: Y is divided by its standard deviations; each fold's model is fitted on its
+      // training rows of X standardized with their own means and deviations, and the held-out
+      // rows are standardized with those same means and deviations.
+      DoubleMatrix X = LatentX(), Y = LatentY();
+      var jk = new PLS2CrossValidationWithJackknife( new PLS2NipalsAlgorithm(), new KFoldsSubsets( 4 ), true );
+      jk.DoCrossValidation( X, Y, 2 );
+      double sdY = Math.Sqrt( StatsFunctions.Variance( Y.Col( 0 ), BiasType.Unbiased ) ), mse = 0;
+      Subset[] folds = new KFoldsSubsets( 4 ).GetTestingSubsets( X, Y );
+      foreach( Subset fold in folds )
+      {
+        int[] test = Enumerable.Range( 0, fold.Length ).Select( k => fold[k] ).ToArray();
+        int[] train = Enumerable.Range( 0, 12 ).Except( test ).ToArray();
+        double[] m = Enumerable.Range( 0, 5 ).Select( j => train.Average( r => X[r, j] ) ).ToArray();
+        double[] s = Enumerable.Range( 0, 5 ).Select( j => Math.Sqrt( train.Sum( r => Math.Pow( X[r, j] - m[j], 2 ) ) / ( train.Length - 1 ) ) ).ToArray();
+        var pls = new PLS2( new PLS2NipalsAlgorithm(), Matrix( train.Length, 5, ( i, j ) => ( X[train[i], j] - m[j] ) / s[j] ),
+          Matrix( train.Length, 1, ( i, j ) => Y[train[i], 0] / sdY ), 2 );
+        DoubleMatrix p = pls.Predict( Matrix( test.Length, 5, ( i, j ) => ( X[test[i], j] - m[j] ) / s[j] ) );
+        mse += Enumerable.Range( 0, test.Length ).Average( i => Math.Pow( Y[test[i], 0] / sdY - p[i, 0], 2 ) ) / folds.Length;
+      }
+      Assert.Equal( mse, jk.AverageMeanSqrError[0], 1e-10 );
+    }
+
+    [Fact]
     public void JackknifeRejectsOtherCalculators()
     {
       var jk = new PLS2CrossValidationWithJackknife( new SparsePls(), new LeaveOneOutSubsets() );

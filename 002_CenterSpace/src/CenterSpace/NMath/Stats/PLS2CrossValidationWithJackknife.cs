@@ -282,10 +282,10 @@ namespace CenterSpace.NMath.Stats
         if ( scale_ )
         {
           data.SetData( x, y, testingSubsets_[i] );
-          // Under scaling, the predictor sets of each subset are standardized again after the
-          // split.
-          MatrixHelpers.StandardizeColumns( data.PredictorTestingSet );
-          MatrixHelpers.StandardizeColumns( data.PredictorTrainingSet );
+          // Under scaling, the training predictors of each subset are standardized again after the
+          // split, and the testing predictors with the training set's means and deviations.
+          Tuple<DoubleVector, DoubleVector> meanSd = MatrixFunctions2.CenterAndScaleColumns( data.PredictorTrainingSet );
+          data.PredictorTestingSet = MatrixFunctions2.Scale( data.PredictorTestingSet, meanSd.Item1, meanSd.Item2 );
         }
         else
         {
