@@ -113,6 +113,21 @@ namespace Stats.Tests
       }
     }
 
+    [Fact]
+    public void EachCrossValidationResultKeepsItsOwnSubset()
+    {
+      // Leave-one-out: result i holds out row i and trains on the other 11 rows.
+      DoubleMatrix X = LatentX();
+      var cv = new PLS2CrossValidation( new LeaveOneOutSubsets() );
+      cv.DoCrossValidation( X, LatentY(), 2 );
+      for( int i = 0; i < 12; i++ )
+      {
+        PLS2CrossValidationData data = cv.Results[i].CrossValidationData;
+        Assert.Equal( X.Row( i ).ToArray(), data.PredictorTestingSet.Row( 0 ).ToArray() );
+        Assert.Equal( X.Row( i == 0 ? 1 : 0 ).ToArray(), data.PredictorTrainingSet.Row( 0 ).ToArray() );
+      }
+    }
+
     [Theory]
     [InlineData( false, false )]
     [InlineData( true, true )]

@@ -343,13 +343,11 @@ namespace CenterSpace.NMath.Stats
 
     // Calculate the cross-validation for each constituent data set.
     averageMeanSqrError_ = new DoubleVector(Y.Cols);
-    // A single data object is reused for every subset, and SetData overwrites its matrices on each
-    // pass. Every result stores a reference to this same object.
-    PLS2CrossValidationData data = new PLS2CrossValidationData();
     for (int i = 0; i < testingSubsets_.Length; i++)
     {
-        // Predictor scaling is turned off here, so training and testing rows keep their raw
-        // values.
+        // Each result gets its own data object. Predictor scaling is turned off here, so training
+        // and testing rows keep their raw values.
+        PLS2CrossValidationData data = new PLS2CrossValidationData();
         data.SetData(X, Y, testingSubsets_[i], false);
         results_[i] = new PLS2CrossValidationResult(data,
           calculator, numComponents);
