@@ -279,6 +279,14 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void CloneOfAnUnfittedNipalsKeepsItsIterationLimit()
+    {
+      // Unfitted, there is no fit state to copy, but the iteration limit is a setting and goes along.
+      var clone = (PLS2NipalsAlgorithm)new PLS2NipalsAlgorithm() { MaxIterations = 1000 }.Clone();
+      Assert.Equal( 1000, clone.MaxIterations );
+    }
+
+    [Fact]
     public void CrossValidationReportsSubsetsThatFail()
     {
       // With one pass the power method stops at its first test, where the start vector (the raw

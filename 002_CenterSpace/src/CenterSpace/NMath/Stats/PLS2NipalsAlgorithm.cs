@@ -180,9 +180,9 @@ namespace CenterSpace.NMath.Stats
       PLS2NipalsAlgorithm clone = new PLS2NipalsAlgorithm();
 
       clone.isGood_ = isGood_;
-      // State is copied only after a successful fit. Otherwise the clone keeps its defaults,
-      // including a limit of 500 iterations. B_ and CQT_ are not copied and are rebuilt on first
-      // use.
+      clone.maxIterations_ = maxIterations_;
+      // Fit state is copied only after a successful fit. B_ and CQT_ are not copied and are
+      // rebuilt on first use.
       if (isGood_)
       {
         clone.C_ = (DoubleMatrix)(C_.Clone());
@@ -198,7 +198,6 @@ namespace CenterSpace.NMath.Stats
         clone.numResponseVars_ = numResponseVars_;
         clone.numSamples_ = numSamples_;
         clone.message_ = String.Copy(message_);
-        clone.maxIterations_ = maxIterations_;
 
         clone.predictorMean_ = (DoubleVector)(predictorMean_.Clone());
         clone.responseMean_ = (DoubleVector)(responseMean_.Clone());
