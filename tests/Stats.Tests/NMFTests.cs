@@ -81,6 +81,23 @@ namespace Stats.Tests
       AssertBlocks( consensus );
     }
 
+    // Check period 5 and stopping adjacency 3: the clusters are first built after 5 iterations
+    // (and differ from the empty start), then checked every 5; staying the same at iterations 10,
+    // 15 and 20 reaches the adjacency, so the run has converged whether the limit is 20 or 30.
+    [Theory]
+    [InlineData( 20 )]
+    [InlineData( 30 )]
+    public void ConvergedWhenTheClustersStayTheSame( int maxIterations )
+    {
+      var clustering = new NMFClustering<NMFMultiplicativeUpdate>( maxIterations, 3, 5 );
+      bool converged = clustering.Factor( V(), 2,
+        new DoubleMatrix( new double[,] { { 2, 1 }, { 1, 1 }, { 2, 1 }, { 1, 2 }, { 1, 2 }, { 1, 1 } } ), new DoubleMatrix( 2, 6, 1.0 ) );
+      Assert.Equal( 20, clustering.Iterations );
+      Assert.True( converged );
+      Assert.True( clustering.Converged );
+      Assert.Equal( new[] { 0, 0, 0, 1, 1, 1 }, clustering.ClusterSet.Clusters );
+    }
+
     static void AssertBlocks( ConnectivityMatrix c )
     {
       for ( int i = 0; i < 6; i++ )

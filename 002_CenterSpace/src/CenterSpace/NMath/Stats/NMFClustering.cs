@@ -390,9 +390,9 @@ namespace CenterSpace.NMath.Stats
                 // the next connectivity_ is compared with a snapshot of this pass.
                 prevConsensus.DataVector[Slice.All] = connectivity_.DataVector;
             }
-            // Convergence is judged only by the iteration count. Reaching stability on exactly the
-            // last allowed iteration is therefore reported as not converged.
-            converged_ = (iterations_ >= maxFactorizationIterations) ? false : true;
+            // Converged when the clusters stayed the same for the stopping adjacency, even if that
+            // happened on the last allowed iteration.
+            converged_ = adjacency >= stoppingAdjacency_;
             
             Detail_ComputeClusterSet();
             
