@@ -113,6 +113,21 @@ namespace Stats.Tests
       }
     }
 
+    [Fact]
+    public void EachCrossValidationResultKeepsItsOwnSubset()
+    {
+      // Leave-one-out: result i holds out row i and trains on the other 11 rows.
+      DoubleMatrix X = LatentX();
+      var cv = new PLS2CrossValidation( new LeaveOneOutSubsets() );
+      cv.DoCrossValidation( X, LatentY(), 2 );
+      for( int i = 0; i < 12; i++ )
+      {
+        PLS2CrossValidationData data = cv.Results[i].CrossValidationData;
+        Assert.Equal( X.Row( i ).ToArray(), data.PredictorTestingSet.Row( 0 ).ToArray() );
+        Assert.Equal( X.Row( i == 0 ? 1 : 0 ).ToArray(), data.PredictorTrainingSet.Row( 0 ).ToArray() );
+      }
+    }
+
     [Theory]
     [InlineData( false, false )]
     [InlineData( true, true )]
@@ -138,6 +153,31 @@ namespace Stats.Tests
         Assert.Equal( full[i, 0], jk.Coefficients[i, 0], 1e-10 );
         Assert.Equal( v, jk.CoefficientVariance[i, 0], 1e-12 );
       }
+    }
+
+    [Fact]
+    public void ScaledJackknifeScalesEachTestSetLikeItsTrainingSet()
+    {
+      // Definition: Y is divided by its standard deviations; each fold's model is fitted on its
+      // training rows of X standardized with their own means and deviations, and the held-out
+      // rows are standardized with those same means and deviations.
+      DoubleMatrix X = LatentX(), Y = LatentY();
+      var jk = new PLS2CrossValidationWithJackknife( new PLS2NipalsAlgorithm(), new KFoldsSubsets( 4 ), true );
+      jk.DoCrossValidation( X, Y, 2 );
+      double sdY = Math.Sqrt( StatsFunctions.Variance( Y.Col( 0 ), BiasType.Unbiased ) ), mse = 0;
+      Subset[] folds = new KFoldsSubsets( 4 ).GetTestingSubsets( X, Y );
+      foreach( Subset fold in folds )
+      {
+        int[] test = Enumerable.Range( 0, fold.Length ).Select( k => fold[k] ).ToArray();
+        int[] train = Enumerable.Range( 0, 12 ).Except( test ).ToArray();
+        double[] m = Enumerable.Range( 0, 5 ).Select( j => train.Average( r => X[r, j] ) ).ToArray();
+        double[] s = Enumerable.Range( 0, 5 ).Select( j => Math.Sqrt( train.Sum( r => Math.Pow( X[r, j] - m[j], 2 ) ) / ( train.Length - 1 ) ) ).ToArray();
+        var pls = new PLS2( new PLS2NipalsAlgorithm(), Matrix( train.Length, 5, ( i, j ) => ( X[train[i], j] - m[j] ) / s[j] ),
+          Matrix( train.Length, 1, ( i, j ) => Y[train[i], 0] / sdY ), 2 );
+        DoubleMatrix p = pls.Predict( Matrix( test.Length, 5, ( i, j ) => ( X[test[i], j] - m[j] ) / s[j] ) );
+        mse += Enumerable.Range( 0, test.Length ).Average( i => Math.Pow( Y[test[i], 0] / sdY - p[i, 0], 2 ) ) / folds.Length;
+      }
+      Assert.Equal( mse, jk.AverageMeanSqrError[0], 1e-10 );
     }
 
     [Fact]
@@ -236,6 +276,14 @@ namespace Stats.Tests
       Assert.Throws<ArgumentException>( () => new KFoldsSubsets( 1 ) );
       Assert.Throws<InvalidArgumentException>( () => new KFoldsSubsets( 3, new NiederreiterQuasiRandomGenerator( 2 ) ) );
       Assert.Throws<InvalidArgumentException>( () => new LeaveOneOutSubsets().GetTestingSubsets( x, new DoubleMatrix( 9, 1 ) ) );
+    }
+
+    [Fact]
+    public void CloneOfAnUnfittedNipalsKeepsItsIterationLimit()
+    {
+      // Unfitted, there is no fit state to copy, but the iteration limit is a setting and goes along.
+      var clone = (PLS2NipalsAlgorithm)new PLS2NipalsAlgorithm() { MaxIterations = 1000 }.Clone();
+      Assert.Equal( 1000, clone.MaxIterations );
     }
 
     [Fact]
