@@ -113,16 +113,29 @@ namespace Stats.Tests
       }
     }
 
-    [Fact]
-    public void EachCrossValidationResultKeepsItsOwnSubset()
+    [Theory]
+    [InlineData( false )]
+    [InlineData( true )]
+    public void EachCrossValidationResultKeepsItsOwnSubset( bool jackknife )
     {
       // Leave-one-out: result i holds out row i and trains on the other 11 rows.
       DoubleMatrix X = LatentX();
-      var cv = new PLS2CrossValidation( new LeaveOneOutSubsets() );
-      cv.DoCrossValidation( X, LatentY(), 2 );
+      PLS2CrossValidationResult[] results;
+      if( jackknife )
+      {
+        var jk = new PLS2CrossValidationWithJackknife( new PLS2NipalsAlgorithm(), new LeaveOneOutSubsets() );
+        jk.DoCrossValidation( X, LatentY(), 2 );
+        results = jk.Results;
+      }
+      else
+      {
+        var cv = new PLS2CrossValidation( new LeaveOneOutSubsets() );
+        cv.DoCrossValidation( X, LatentY(), 2 );
+        results = cv.Results;
+      }
       for( int i = 0; i < 12; i++ )
       {
-        PLS2CrossValidationData data = cv.Results[i].CrossValidationData;
+        PLS2CrossValidationData data = results[i].CrossValidationData;
         Assert.Equal( X.Row( i ).ToArray(), data.PredictorTestingSet.Row( 0 ).ToArray() );
         Assert.Equal( X.Row( i == 0 ? 1 : 0 ).ToArray(), data.PredictorTrainingSet.Row( 0 ).ToArray() );
       }
@@ -178,6 +191,28 @@ namespace Stats.Tests
         mse += Enumerable.Range( 0, test.Length ).Average( i => Math.Pow( Y[test[i], 0] / sdY - p[i, 0], 2 ) ) / folds.Length;
       }
       Assert.Equal( mse, jk.AverageMeanSqrError[0], 1e-10 );
+    }
+
+    [Theory]
+    [InlineData( new[] { 0, 1, 2, 3 } )]
+    [InlineData( new[] { 5 } )]
+    public void SetDataScalesTestingRowsWithTrainingDeviations( int[] test )
+    {
+      // Definition: every predictor column, in both sets, is divided by the unbiased standard
+      // deviation of the training rows, the scale that the model is fitted on.
+      DoubleMatrix X = LatentX(), Y = LatentY();
+      int[] train = Enumerable.Range( 0, 12 ).Except( test ).ToArray();
+      var data = new PLS2CrossValidationData();
+      data.SetData( X, Y, new Subset( test ), true );
+      for( int j = 0; j < 5; j++ )
+      {
+        double m = train.Average( r => X[r, j] );
+        double s = Math.Sqrt( train.Sum( r => Math.Pow( X[r, j] - m, 2 ) ) / ( train.Length - 1 ) );
+        for( int i = 0; i < train.Length; i++ )
+          Assert.Equal( X[train[i], j] / s, data.PredictorTrainingSet[i, j], 1e-12 );
+        for( int i = 0; i < test.Length; i++ )
+          Assert.Equal( X[test[i], j] / s, data.PredictorTestingSet[i, j], 1e-12 );
+      }
     }
 
     [Fact]

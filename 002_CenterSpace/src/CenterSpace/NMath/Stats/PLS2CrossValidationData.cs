@@ -234,10 +234,18 @@ namespace CenterSpace.NMath.Stats
                 }
             }
 
-            // Testing and training sets are each standardized against their own columns.
+            // The testing set is divided by the training set's deviations, the scale the model is
+            // fitted on, before the training set is standardized against its own columns.
             if (scaleData)
             {
-                MatrixHelpers.StandardizeColumns(predictorTestingSet_);
+                for (int j = 0; j < predictorTestingSet_.Cols && predictorTrainingSet_.Rows > 1; j++)
+                {
+                    double sigm = Math.Sqrt(StatsFunctions.Variance(predictorTrainingSet_.Col(j), BiasType.Unbiased));
+                    if (sigm > 0)
+                    {
+                        predictorTestingSet_.Col(j).Scale(1 / sigm);
+                    }
+                }
                 MatrixHelpers.StandardizeColumns(predictorTrainingSet_);
             }
         }

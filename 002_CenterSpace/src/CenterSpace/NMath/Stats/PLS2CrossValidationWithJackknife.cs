@@ -275,10 +275,11 @@ namespace CenterSpace.NMath.Stats
       }
       fullModelCoefficients_ = getCoefficients( calculator );
       averageMeanSqrError_ = new DoubleVector( Y.Cols );
-      PLS2CrossValidationData data = new PLS2CrossValidationData();
       DoubleMatrix[] subsetModelCoefficients = new DoubleMatrix[testingSubsets_.Length];
       for ( int i = 0; i < testingSubsets_.Length; i++ )
       {
+        // Each result gets its own data object.
+        PLS2CrossValidationData data = new PLS2CrossValidationData();
         if ( scale_ )
         {
           data.SetData( x, y, testingSubsets_[i] );
