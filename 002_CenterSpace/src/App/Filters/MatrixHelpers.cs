@@ -16,7 +16,8 @@ namespace App.Filters
         #region Public methods
 
         // 2D
-        public static void StandardizeColumns(DoubleMatrix mat) {
+        // Each column of other, when given, is divided by the same deviation as mat's column.
+        public static void StandardizeColumns(DoubleMatrix mat, DoubleMatrix other = null) {
             // With fewer than two rows the unbiased variance (divisor n - 1) is undefined, so the
             // matrix is left as it is.
             if (mat.Rows <= 1) {
@@ -28,6 +29,7 @@ namespace App.Filters
                 // Zero-variance columns are skipped so that 1 / sigm never divides by zero.
                 if (sigm > 0) {
                     DoubleVector v = mat.Col(i).Scale(1 / sigm);
+                    other?.Col(i).Scale(1 / sigm);
                 }
             }
         }

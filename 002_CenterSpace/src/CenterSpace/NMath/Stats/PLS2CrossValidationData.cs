@@ -234,19 +234,11 @@ namespace CenterSpace.NMath.Stats
                 }
             }
 
-            // The testing set is divided by the training set's deviations, the scale the model is
-            // fitted on, before the training set is standardized against its own columns.
+            // The training set is standardized against its own columns, and the testing set is
+            // divided by the same deviations, the scale the model is fitted on.
             if (scaleData)
             {
-                for (int j = 0; j < predictorTestingSet_.Cols && predictorTrainingSet_.Rows > 1; j++)
-                {
-                    double sigm = Math.Sqrt(StatsFunctions.Variance(predictorTrainingSet_.Col(j), BiasType.Unbiased));
-                    if (sigm > 0)
-                    {
-                        predictorTestingSet_.Col(j).Scale(1 / sigm);
-                    }
-                }
-                MatrixHelpers.StandardizeColumns(predictorTrainingSet_);
+                MatrixHelpers.StandardizeColumns(predictorTrainingSet_, predictorTestingSet_);
             }
         }
 
