@@ -218,6 +218,8 @@ namespace App.Filters {
       }
       public DoubleVector AddColumnAndSolve(DoubleVector
         column, DoubleVector y) {
+         upperTriangular = null;
+         covariance = null;
          int rows = DesignMatrix.Rows;
          int cols = DesignMatrix.Cols;
          int size = rows * cols;
