@@ -164,9 +164,9 @@ namespace App.Filters
             double[] keys = new double[xV.Length];
             System.Array.Copy(xVal, 0, keys, 0, xV.Length);
 
-            // The array length is taken from the data block, not xV.Length. These differ if the
-            // block is longer than the vector.
-            int[] values = new int[xVal.Length];
+            // The array length is taken from xV.Length, not the data block, which may be longer
+            // than the vector.
+            int[] values = new int[xV.Length];
             for (int i = 0; i < values.Length; i++)
                 values[i] = i;
 
@@ -355,8 +355,7 @@ namespace App.Filters
 
         /// <summary>
         /// Subtracts rhs from lhs in place, storing the result in lhs. The fast path walks the
-        /// whole lhs data array, which assumes both data blocks hold exactly Rows*Cols packed
-        /// elements.
+        /// first Rows*Cols elements of each data array, which assumes they are packed from the start.
         /// </summary>
         static public void Subtract(DoubleMatrix lhs, DoubleMatrix rhs)
         {
@@ -369,7 +368,7 @@ namespace App.Filters
             {
                 double[] lhsPtr = lhs.DataBlock.Data;
                 double[] rhsPtr = rhs.DataBlock.Data;
-                for (int i = 0; i < lhsPtr.Length; i++)
+                for (int i = 0; i < lhs.Rows * lhs.Cols; i++)
                 {
                     lhsPtr[i] -= rhsPtr[i];
                 }
