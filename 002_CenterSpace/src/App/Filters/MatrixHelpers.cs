@@ -82,6 +82,9 @@ namespace App.Filters
             }
 
             double sigm = 1/vec.TwoNorm();
+            if (double.IsInfinity(sigm)) {
+                return vec;
+            }
             DoubleVector norm = vec.Scale(sigm);
             return vec;
         }
