@@ -359,7 +359,7 @@ namespace App.Filters
       Double Q = (9.0 * c2 * c1 - 27.0 * c3 - 2.0 * c1 * c1 * c1) / 27.0;
       // With P zero the equation is t^3 = Q, so the signed real cube root is the only real root.
       if (P == 0.0)
-        return new Double[] { Math.Sign( Q ) * Math.Pow( Math.Abs( Q ), 0.3333333333333333 ) };
+        return new Double[] { Math.Sign( Q ) * Math.Pow( Math.Abs( Q ), 0.3333333333333333 ) - c1 / 3.0 };
 
       // Scaling by 2 sqrt(|P|/3) turns the depressed cubic into the trigonometric or hyperbolic
       // identity for cos(3θ), cosh(3θ) or sinh(3θ).
@@ -482,14 +482,14 @@ namespace App.Filters
     {
       if (x1 == 0)
       {
-        v1 = 1;
-        w1 = 0;
+        v1 = 0;
+        w1 = 1;
         return x2;
       }
       else if (x2 == 0)
       {
-        v1 = 0;
-        w1 = 1;
+        v1 = 1;
+        w1 = 0;
         return x1;
       }
 
