@@ -27,7 +27,7 @@ namespace App.Filters {
 			// a unit-stride vector.
 			if (output.RowStride != 1 || output.ColStride != output.Rows || vector.Stride != 1)
 				throw new InvalidArgumentException("RepMatColCompactStrides: Non-compact strides found");
-			int offset = 0;
+			int offset = output.DataBlock.Offset;
 			int length = vector.Length;
 			double[] source = vector.DataBlock.Data;
 			double[] target = output.DataBlock.Data;
@@ -35,7 +35,7 @@ namespace App.Filters {
 				for (int j = 0; j < rowRepeats; j++) {
 					// Each output column is the vector stacked rowRepeats times, written
 					// contiguously.
-					Array.Copy(source, 0, target, offset, length);
+					Array.Copy(source, vector.DataBlock.Offset, target, offset, length);
 					offset += length;
 				}
 		}
