@@ -217,7 +217,7 @@ namespace App.Filters {
         // Each tie group of width w adds w^3 - w, so untied values add nothing. After the loop the
         // total is divided by n^3 - n, which gives the fraction used in tie corrections. For
         // {1,2,2,3}, that is (8-2)/(64-4) = 0.1.
-        averaged_rank += width * width * width - width;
+        averaged_rank += (double)width * width * width - width;
         // Ranks here are one-based. A tie group that starts at sorted position first and has width
         // w gets the mean of ranks first+1 through first+w. For {1,2,2,3} the two 2s both get 1 +
         // 3/2 = 2.5.
