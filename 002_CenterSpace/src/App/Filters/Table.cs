@@ -590,7 +590,7 @@ namespace App.Filters
     {
       Stream fstream =
         new BufferedStream( 
-        new FileStream( filename, FileMode.Open ) );
+        new FileStream( filename, FileMode.Open, FileAccess.Read ) );
       StreamReader reader =
         new StreamReader( fstream, Encoding.ASCII );
 
