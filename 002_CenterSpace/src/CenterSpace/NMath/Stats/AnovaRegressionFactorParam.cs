@@ -54,6 +54,7 @@ namespace CenterSpace.NMath.Stats {
     /// with.</param>
     public AnovaRegressionFactorParam(int paramIndex, String factor, object factorLevel,
                                       double encoding) {
+      paramIndex_ = paramIndex;
       factorName_ = factor;
       factorLevel_ = factorLevel;
       encoding_ = encoding;
