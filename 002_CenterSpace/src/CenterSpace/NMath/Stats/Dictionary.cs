@@ -321,7 +321,10 @@ namespace CenterSpace.NMath.Stats
         {
             // This is a shallow copy, so stored array values are the same objects in both
             // dictionaries.
-            return this.MemberwiseClone();
+            Dictionary d = new Dictionary();
+            foreach (DictionaryEntry e in this)
+                d.Add(e.Key, e.Value);
+            return d;
         }
         #endregion // Cloning
     }
