@@ -25,9 +25,9 @@ namespace CenterSpace.NMath.Stats {
 
     public int this[int i] {
       get {
-        // A root map needs no lookup, since its map_ is the identity; only chained maps translate
+        // A map without a parent translates through its own order; chained maps translate
         // through order and then the parent.
-        if (indexMap_ == null) return i;
+        if (indexMap_ == null) return map_[i];
         // With order {2,0,1} over a root of length 3, index 0 maps to 2.
         return indexMap_[map_[i]];
       }
