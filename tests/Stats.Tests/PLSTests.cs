@@ -308,6 +308,13 @@ namespace Stats.Tests
         Assert.Equal( sizes, folds.Select( f => f.Length ).ToArray() );
         Assert.Equal( Enumerable.Range( 0, 10 ), folds.SelectMany( f => Enumerable.Range( 0, f.Length ).Select( i => f[i] ) ).OrderBy( i => i ) );
       }
+      // A deserialized KFoldsSubsets deals the rows as a new one does.
+      var serializer = new System.Runtime.Serialization.DataContractSerializer( typeof( KFoldsSubsets ) );
+      var stream = new System.IO.MemoryStream();
+      serializer.WriteObject( stream, new KFoldsSubsets( 3 ) );
+      stream.Position = 0;
+      Subset[] copied = ( (KFoldsSubsets)serializer.ReadObject( stream ) ).GetTestingSubsets( x, x );
+      Assert.Equal( new[] { 4, 3, 3 }, copied.Select( f => f.Length ).ToArray() );
       Assert.Throws<ArgumentException>( () => new KFoldsSubsets( 1 ) );
       Assert.Throws<InvalidArgumentException>( () => new KFoldsSubsets( 3, new NiederreiterQuasiRandomGenerator( 2 ) ) );
       Assert.Throws<InvalidArgumentException>( () => new LeaveOneOutSubsets().GetTestingSubsets( x, new DoubleMatrix( 9, 1 ) ) );

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using CenterSpace.NMath.Core;
 
 namespace CenterSpace.NMath.Stats
@@ -155,5 +156,11 @@ namespace CenterSpace.NMath.Stats
 
     private int k_;
     [NonSerialized] private QuasiRandomNumberGenerator rng_;
+
+    [OnDeserialized]
+    private void OnDeserialized( StreamingContext context )
+    {
+      rng_ = new NiederreiterQuasiRandomGenerator( 1 );
+    }
   }
 }
