@@ -39,7 +39,7 @@ public class NMFDivergenceUpdate : INMFUpdateAlgorithm
   /// <param name="H"> Coefficient matrix. </param>
   public double Cost( DoubleMatrix V, DoubleMatrix W, DoubleMatrix H )
   {
-    // No guard against a zero V or WH entry: V = 0 gives 0 * log(0), which is NaN, and WH = 0
+    // A zero V entry contributes only WH, taking 0 * log(0) as 0; a nonzero V with WH = 0
     // gives infinity.
     double sum = 0.0;
     // wh_ must already be allocated at n x m, which only happens after InitialFactors or
@@ -51,7 +51,7 @@ public class NMFDivergenceUpdate : INMFUpdateAlgorithm
       {
         double tmp = V[i, j];
         double wh = wh_[i, j];
-        sum += tmp * Math.Log( tmp / wh ) - tmp + wh;
+        sum += ( tmp == 0.0 ? 0.0 : tmp * Math.Log( tmp / wh ) ) - tmp + wh;
       }
     }
     return sum;
