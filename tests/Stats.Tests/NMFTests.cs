@@ -58,6 +58,19 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void DivergenceCostTakesZeroLogZeroAsZero()
+    {
+      // D(V||WH) = sum V ln(V / WH) - V + WH with 0 ln 0 = 0: V = {0 1} and WH = {1 1} give
+      // (0 - 0 + 1) + (0 - 1 + 1) = 1, by hand.
+      foreach ( INMFUpdateAlgorithm algorithm in new INMFUpdateAlgorithm[] { new NMFDivergenceUpdate(), new NMFNonsmoothUpdate() } )
+      {
+        DoubleMatrix v = new DoubleMatrix( new double[,] { { 0, 1 } } ), w = null, h = null;
+        algorithm.InitialFactors( ref v, 1, ref w, ref h );
+        Assert.Equal( 1.0, algorithm.Cost( v, new DoubleMatrix( 1, 1, 1.0 ), new DoubleMatrix( 1, 2, 1.0 ) ), 1e-12 );
+      }
+    }
+
+    [Fact]
     public void ClustersColumnsAndAveragesRuns()
     {
       DoubleMatrix v = V();

@@ -88,7 +88,7 @@ namespace CenterSpace.NMath.Stats
         {
           double x = V[i, j];
           double wh = wh_[i, j];
-          cost += ( x * Math.Log( x / wh ) - x + wh );
+          cost += ( ( x == 0.0 ? 0.0 : x * Math.Log( x / wh ) ) - x + wh );
         }
       }
       return cost;
