@@ -88,6 +88,7 @@ namespace Stats.Tests
       Assert.Equal( 1.02893, skewed.StatisticStar, 1e-4 );
       Assert.InRange( skewed.P, 0.01, 0.025 );
       Assert.True( skewed.Reject );
+      Assert.True( skewed.IsGood );
       // Normal scores: A* = 0.0858 by the same hand calculation, far below the 10% point 0.631.
       var normal = new OneSampleAndersonDarlingTest( NormalScores, 0.05 );
       Assert.Equal( 0.0858, normal.StatisticStar, 1e-3 );

@@ -386,6 +386,8 @@ namespace CenterSpace.NMath.Stats
       double corrected_a2 = a2 * (1.0 + 0.75 / N + 2.25 / Math.Pow(N, 2));
       Statistic = a2;
       StatisticStar = corrected_a2;
+      IsGood = true;
+      Error = null;
     }
     #endregion
 
