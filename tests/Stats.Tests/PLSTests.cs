@@ -70,6 +70,13 @@ namespace Stats.Tests
       for( int i = 0; i < 4; i++ )
         for( int j = 0; j < 2; j++ )
           Assert.Equal( nipals.Calculator.Coefficients[i, j], simpls.Calculator.Coefficients[i, j], 1e-8 );
+      // NIPALS works on the centred Y, so a constant added to Y leaves the weights unchanged.
+      var plain = new PLS2NipalsAlgorithm();
+      var shifted = new PLS2NipalsAlgorithm();
+      plain.Calculate( X, Y, 1 );
+      shifted.Calculate( X, Matrix( 8, 2, ( i, j ) => Y[i, j] + 1e6 ), 1 );
+      for( int i = 0; i < 4; i++ )
+        Assert.Equal( plain.PredictorWeights[i, 0], shifted.PredictorWeights[i, 0], 1e-8 );
     }
 
     [Fact]
@@ -331,11 +338,11 @@ namespace Stats.Tests
     [Fact]
     public void CrossValidationReportsSubsetsThatFail()
     {
-      // With one pass the power method stops at its first test, where the start vector (the raw
-      // first column of Y) still differs from the first iterate: each subset fails, and the
-      // messages are joined with commas.
+      // With one pass the power method stops at its first test, where the start vector (the first
+      // column of the centred Y, here X itself with five columns) still differs from the first
+      // iterate: each subset fails, and the messages are joined with commas.
       var cv = new PLS2CrossValidation( new PLS2NipalsAlgorithm() { MaxIterations = 1 }, new KFoldsSubsets( 2 ) );
-      cv.DoCrossValidation( LatentX(), LatentY(), 1 );
+      cv.DoCrossValidation( LatentX(), LatentX(), 1 );
       Assert.False( cv.IsGood );
       Assert.Equal( 2, cv.Message.Split( ", " ).Length );
       Assert.StartsWith( "Power method", cv.Message );

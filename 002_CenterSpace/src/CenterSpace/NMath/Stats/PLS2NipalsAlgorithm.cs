@@ -34,10 +34,10 @@ namespace CenterSpace.NMath.Stats
       for (int j = 0; j < numComponents; j++)
       {
         DoubleVector u_j = U_.Col(j);
-        // The power iteration for every component starts from the first column of Y exactly as
-        // passed in. Because of the Slice.All assignment, this writes into column j of U_ rather
-        // than rebinding the local.
-        u_j[k1] = Y.Col(0);
+        // The power iteration for every component starts from the first column of the centred,
+        // deflated response residual Yj_. Because of the Slice.All assignment, this writes into
+        // column j of U_ rather than rebinding the local.
+        u_j[k1] = Yj_.Col(0);
 
         DoubleVector t_j = T_.Col(j);
         DoubleVector p_j = P_.Col(j);
