@@ -283,6 +283,10 @@ namespace Stats.Tests
         mse[a - 1] = cv.AverageMeanSqrError.ToArray().Sum();
       }
       Assert.All( mse.Skip( 1 ), m => Assert.True( m < mse[0] / 10 ) );
+      // The parameterless constructor, with the subset generator set afterwards, gives the same.
+      var set = new SparsePLSDACrossValidation() { SubsetGenerator = new LeaveOneOutSubsets() };
+      set.DoCrossValidation( X, y, 2, new[] { 1, 1 } );
+      Assert.Equal( mse[1], set.AverageMeanSqrError.ToArray().Sum(), 12 );
     }
 
     [Theory]

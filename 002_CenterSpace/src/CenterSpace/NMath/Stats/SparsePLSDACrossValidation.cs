@@ -25,9 +25,9 @@ namespace CenterSpace.NMath.Stats {
   [Serializable]
   public class SparsePLSDACrossValidation : ICloneable {
     /// <summary>
-    /// This field is assigned only by the constructor that takes a subset generator or by Clone, so
-    /// the parameterless constructor leaves it null and every member that delegates to it throws
-    /// until it is set.
+    /// This field is assigned by the constructor that takes a subset generator, by Clone, or by the
+    /// SubsetGenerator setter, so after the parameterless constructor every member that delegates
+    /// to it throws until SubsetGenerator is set.
     /// </summary>
     private PLS2CrossValidation pls2CrossValidation_;
     private SparsePls spls_;
@@ -36,7 +36,7 @@ namespace CenterSpace.NMath.Stats {
     /// Constructor for an instance of SparsePLSDACrossValidation.
     /// </summary>
     public SparsePLSDACrossValidation() 
-    { }
+    { spls_ = new SparsePls(); }
  
     /// <summary>
     /// Constructor for an instance of SparsePLSDACrossValidation.
@@ -75,9 +75,13 @@ namespace CenterSpace.NMath.Stats {
     /// </summary>
     public ICrossValidationSubsets SubsetGenerator { get { return pls2CrossValidation_.SubsetGenerator; }
                                                      // The setter forwards to the inner cross-validation
-                                                     // object, so it needs the subset-generator
-                                                     // constructor to have run first.
-                                                     set { pls2CrossValidation_.SubsetGenerator = value; } }
+                                                     // object, creating it first if it does not exist.
+                                                     set {
+                                                       if (pls2CrossValidation_ == null) {
+                                                         pls2CrossValidation_ = new PLS2CrossValidation(spls_, value);
+                                                       }
+                                                       else pls2CrossValidation_.SubsetGenerator = value;
+                                                     } }
 
     /// <summary>
     /// Whether or not cross-validation terminated successfully.  If so,
