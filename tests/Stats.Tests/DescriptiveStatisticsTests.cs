@@ -38,6 +38,10 @@ namespace Stats.Tests
       Assert.Equal( 32.0 / 7, StatsFunctions.Variance( v, BiasType.Unbiased ), 12 );
       Assert.Equal( 4.5, StatsFunctions.Percentile( v, 0.5 ) );
       Assert.Equal( 0.65625, StatsFunctions.Skewness( v, BiasType.Biased ), 12 );
+
+      // Squares of ints are taken in double: sqrt((50000^2 + 50000^2) / 2) = 50000.
+      Assert.Equal( 50000.0, StatsFunctions.RMS( new[] { 50000, 50000 } ) );
+      Assert.Equal( 50000.0, StatsFunctions.RMS( new DFIntColumn( "n", 50000, 50000 ) ) );
     }
 
     [Fact]
@@ -67,6 +71,7 @@ namespace Stats.Tests
       // Ties share the rank of the first of the run.
       Assert.Equal( new[] { 4, 1, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 } ) );
       Assert.Equal( new[] { 1, 4, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 }, SortingType.Descending ) );
+      Assert.Equal( new[] { 1 }, StatsFunctions.Ranks( new[] { 7 } ) );   // one value has rank 1
     }
 
     [Fact]

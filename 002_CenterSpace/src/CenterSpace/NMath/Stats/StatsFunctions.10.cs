@@ -37,7 +37,7 @@ namespace CenterSpace.NMath.Stats
             // No need to do anything for just one element
             if ( data.Length == 1 )
             {
-                return result;
+                return new int[1] { 1 };
             }
 
             // Set mask to round par ceiling of log(nx)wrt base nRounds
@@ -556,12 +556,12 @@ namespace CenterSpace.NMath.Stats
                     // Check for ties in the ranks and give tied elements the same rank
                     for ( int i = 0; i < result.Length - 1; i++ )
                     {
-                        // The run test uses the != operator on the IComparable references, read
+                        // The run test compares the IComparable values with object.Equals, read
                         // through result from the original column.
                         IComparable num = (IComparable)data[result[i]];
                         for ( int j = i + 1; j < result.Length; j++ )
                         {
-                            if ( num != (IComparable)data[result[j]] )
+                            if ( !object.Equals( num, data[result[j]] ) )
                                 break;
                             else
                                 ranks[result[j]] = ranks[result[i]];
@@ -640,12 +640,12 @@ namespace CenterSpace.NMath.Stats
         /// </summary>
         public static double RMS(int[] data)
         {
-            // The sum is held in double, but each square is computed with int operands before it
+            // The sum is held in double, and each square is computed in double before it
             // is added.
             double sumSq = 0.0;
             for ( int i = 0; i < data.Length; ++i )
             {
-                sumSq = sumSq + data[i] * data[i];
+                sumSq = sumSq + (double)data[i] * data[i];
             }
             return Math.Sqrt( sumSq / data.Length );
         }
@@ -671,8 +671,8 @@ namespace CenterSpace.NMath.Stats
                 DFIntColumn cast = (DFIntColumn)data;
                 for ( int i = 0; i < cast.Count; i++ )
                 {
-                    // Each int value is squared as an int before it is added to the double sum.
-                    result += cast[i] * cast[i];
+                    // Each int value is squared as a double before it is added to the double sum.
+                    result += (double)cast[i] * cast[i];
                 }
             }
             else
