@@ -104,6 +104,8 @@ namespace Stats.Tests
       IDFColumn replaced = StatsFunctions.If( new DFNumericColumn( "x", 1, -2, 3 ), x => x < 0, 0.0 );
       Assert.Equal( new[] { 1.0, 0, 3 }, replaced.ToDoubleArray() );
       Assert.Equal( 2, StatsFunctions.CountIf( new DFIntColumn( "n", 1, 5, 7 ), ( int x ) => x > 2 ) );
+      // int.MinValue marks the second data row missing, so the sum column adds rows 1 and 3 only.
+      Assert.Equal( 40.0, StatsFunctions.NaNSumIf( new DFIntColumn( "d", 1, int.MinValue, 3 ), ( int x ) => true, new DFNumericColumn( "s", 10, 20, 30 ) ) );
     }
 
     [Fact]

@@ -718,7 +718,7 @@ namespace CenterSpace.NMath.Stats
                     DFNumericColumn sum2 = (DFNumericColumn)sum;
                     for (int i = 0; i < columnCast.Count; i++)
                     {
-                        if (!sum2.IsMissing(i))
+                        if (!columnCast.IsMissing(i))
                         {
                             if (function(columnCast[i]))
                             {
@@ -737,7 +737,7 @@ namespace CenterSpace.NMath.Stats
                     DFIntColumn sum2 = (DFIntColumn)sum;
                     for (int i = 0; i < columnCast.Count; i++)
                     {
-                        if (!sum2.IsMissing(i))
+                        if (!columnCast.IsMissing(i))
                         {
                             if (function(columnCast[i]))
                             {
