@@ -157,6 +157,7 @@ namespace Stats.Tests
     {
       DFIntColumn n = new DFIntColumn( "n", 1, 2, 3, 4 );
       Assert.Equal( 2.5, StatsFunctions.Mean( n ) );
+      Assert.Equal( (double)int.MaxValue, StatsFunctions.Mean( new DFIntColumn( "big", int.MaxValue, int.MaxValue ) ) );
       Assert.Equal( 5.0 / 3, StatsFunctions.Variance( n, BiasType.Unbiased ), 12 );  // squares 2.25 + 0.25 + 0.25 + 2.25
       Assert.Equal( 2.5, StatsFunctions.Median( n ) );
       Assert.Equal( 2.5, StatsFunctions.Percentile( n, 0.5 ) );

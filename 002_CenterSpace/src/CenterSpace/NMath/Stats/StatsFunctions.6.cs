@@ -1508,9 +1508,9 @@ namespace CenterSpace.NMath.Stats
             {
                 DFIntColumn column = (DFIntColumn)data;
 
-                // This branch adds into an int, so a column whose sum goes past int.MaxValue wraps
-                // around silently unless the build checks overflow.
-                int intMean = 0;
+                // This branch adds into a double, like the other overloads, so a column whose sum
+                // goes past int.MaxValue does not wrap around.
+                double intMean = 0;
 
                 for ( int i = 0; i < column.Count; i++ )
                     intMean += column[i];
