@@ -27,6 +27,9 @@ namespace Stats.Tests
       Assert.Equal( 4.5, StatsFunctions.Percentile( D, 0.5 ) );
       Assert.Equal( 4.0, StatsFunctions.Quartile( D, 1 ) );
       Assert.Equal( 5.5, StatsFunctions.Quartile( D, 3 ) );
+      double[] unsorted = { 3, 1, 2 };
+      Assert.Equal( 2.0, StatsFunctions.Percentile( unsorted, 0.5 ) );
+      Assert.Equal( new double[] { 3, 1, 2 }, unsorted );   // the caller's order is kept
       // Skewness: biased m3 / m2^1.5 = (42/8) / 8; unbiased n / ((n-1)(n-2)) * 42 / s^3 with s^2 = 32/7.
       Assert.Equal( 0.65625, StatsFunctions.Skewness( D, BiasType.Biased ), 12 );
       Assert.Equal( 8.0 / ( 7 * 6 ) * 42 / Math.Pow( 32.0 / 7, 1.5 ), StatsFunctions.Skewness( D, BiasType.Unbiased ), 12 );

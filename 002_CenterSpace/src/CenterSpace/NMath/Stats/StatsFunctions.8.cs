@@ -985,9 +985,9 @@ namespace CenterSpace.NMath.Stats
       int rightIndex = (int) Math.Ceiling( floatIndex );
 
       double rightVal;
-      // This overload passes the caller's array straight to NthElement, unlike the DoubleVector
-      // overload, which copies first.
-      double leftVal = NthElement( data, leftIndex, out rightVal );
+      // This overload passes a copy of the caller's array to NthElement, like the DoubleVector
+      // overload, which also copies first.
+      double leftVal = NthElement( (double[]) data.Clone(), leftIndex, out rightVal );
 
       return WeightedSum( leftIndex, rightIndex, leftVal, rightVal, floatIndex );
     }
@@ -1023,7 +1023,7 @@ namespace CenterSpace.NMath.Stats
       int rightIndex = (int) Math.Ceiling( floatIndex );
 
       int rightVal;
-      int leftVal = NthElement( data, leftIndex, out rightVal );
+      int leftVal = NthElement( (int[]) data.Clone(), leftIndex, out rightVal );
 
       // Integer order statistics are widened to double only at the end, so the interpolated result
       // can fall between two integers.
