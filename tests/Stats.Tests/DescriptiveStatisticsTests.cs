@@ -75,6 +75,9 @@ namespace Stats.Tests
       Assert.Equal( new[] { 4, 1, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 } ) );
       Assert.Equal( new[] { 1, 4, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 }, SortingType.Descending ) );
       Assert.Equal( new[] { 1 }, StatsFunctions.Ranks( new[] { 7 } ) );   // one value has rank 1
+      // Among one value 5, 7 goes after it and 3 before it.
+      Assert.Equal( 2, StatsFunctions.Rank( new double[] { 5 }, 7.0, SortingType.Ascending ) );
+      Assert.Equal( 1, StatsFunctions.Rank( new double[] { 5 }, 3.0, SortingType.Ascending ) );
     }
 
     [Fact]

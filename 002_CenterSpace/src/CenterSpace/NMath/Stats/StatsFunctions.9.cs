@@ -415,7 +415,7 @@ namespace CenterSpace.NMath.Stats
     {
       // The search narrows until low and high are adjacent. The result is the 1-based position val
       // would take in descending order; values at or above array[low] go before it.
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val >= array[low])
           return low+1;
@@ -454,7 +454,7 @@ namespace CenterSpace.NMath.Stats
     {
       // Ascending case: the result is the 1-based insertion position. For {1, 3, 5, 7}, val 4
       // narrows to (1, 2) and returns 3; val 0 returns 1; val 9 returns 5.
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val <= array[low])
           return low+1;
@@ -489,7 +489,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindDescendingRank(double[] array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val >= array[low])
           return low+1;
@@ -523,7 +523,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindAscendingRank(double[] array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val <= array[low])
           return low+1;
@@ -557,7 +557,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindDescendingRank(int[] array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val >= array[low])
           return low+1;
@@ -591,7 +591,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindAscendingRank(int[] array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val <= array[low])
           return low+1;
@@ -625,7 +625,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindDescendingRank(DFNumericColumn array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val >= array[low])
           return low+1;
@@ -659,7 +659,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindAscendingRank(DFNumericColumn array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val <= array[low])
           return low+1;
@@ -693,7 +693,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindDescendingRank(DFIntColumn array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val >= array[low])
           return low+1;
@@ -727,7 +727,7 @@ namespace CenterSpace.NMath.Stats
     private static int FindAscendingRank(DFIntColumn array, int low, int high,
       double val)
     {
-      if (high==(low+1))
+      if (high<=(low+1))
       {
         if (val <= array[low])
           return low+1;
@@ -768,7 +768,7 @@ namespace CenterSpace.NMath.Stats
       // search touches it.
       try
       {
-        if (high==(low+1))
+        if (high<=(low+1))
         {
           if (val >= ConvertToDouble(array[low]))
             return low+1;
@@ -814,7 +814,7 @@ namespace CenterSpace.NMath.Stats
       // reported as a column conversion error.
       try
       {
-        if (high==(low+1))
+        if (high<=(low+1))
         {
           if (val <= ConvertToDouble(array[low]))
             return low+1;
