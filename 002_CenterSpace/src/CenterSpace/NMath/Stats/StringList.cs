@@ -175,8 +175,7 @@ internal class StringList : ICollection, IList, ICloneable {
   ///   synchronized (thread-safe); otherwise, <see langword="false"/>.
   /// </returns>
   public virtual bool IsSynchronized {
-    // Both properties answer from the backing array, so the plain list reports not synchronized
-    // and uses the array itself as its lock object.
+    // This answers from the backing array, so the plain list reports not synchronized.
     get { return m_array.IsSynchronized; }
   }
 
@@ -189,7 +188,7 @@ internal class StringList : ICollection, IList, ICloneable {
   ///   <see cref="StringList"/>.
   /// </returns>
   public virtual object SyncRoot {
-    get { return m_array.SyncRoot; }
+    get { return this; }
   }
 
   #endregion
@@ -265,9 +264,9 @@ internal class StringList : ICollection, IList, ICloneable {
   public virtual object Clone() {
     // The clone gets capacity equal to Count, shares the same string references, and copies
     // version so the counters line up; enumerators are still tied to their original list.
-    StringList newColl = new StringList(m_count);
-    Array.Copy(m_array, 0, newColl.m_array, 0, m_count);
-    newColl.m_count = m_count;
+    StringList newColl = new StringList(Count);
+    CopyTo(newColl.m_array);
+    newColl.m_count = newColl.m_array.Length;
     newColl.version = version;
     return newColl;
   }
@@ -284,10 +283,9 @@ internal class StringList : ICollection, IList, ICloneable {
   /// </returns>
   internal virtual bool Contains(string value) {
     for (int i=0; i != m_count; ++i) {
-      // Elements are compared by calling Equals on each stored item, so a null entry anywhere
-      // before a match throws NullReferenceException. Searching for null returns false or -1
-      // unless an earlier null throws first.
-      if (m_array[i].Equals(value)) {
+      // Elements are compared with string.Equals, so null entries are handled and searching for
+      // null finds the first null entry.
+      if (string.Equals(m_array[i], value)) {
         return true;
       }
     }
@@ -312,7 +310,7 @@ internal class StringList : ICollection, IList, ICloneable {
   /// </returns>
   internal virtual int IndexOf(string value) {
     for (int i=0; i != m_count; ++i) {
-      if (m_array[i].Equals(value)) {
+      if (string.Equals(m_array[i], value)) {
         return i;
       }
     }
@@ -510,10 +508,10 @@ internal class StringList : ICollection, IList, ICloneable {
       EnsureCapacity(m_count + c.Count);
     }
 
-    // Copying straight from c.m_array assumes c is a plain list; a read-only or synchronized
-    // wrapper has a null m_array. Only the first c.Count slots are copied, so spare capacity in c
+    // Copying through c.CopyTo lets a read-only or synchronized wrapper supply its wrapped items.
+    // Only the first c.Count slots are copied, so spare capacity in c
     // is ignored.
-    Array.Copy(c.m_array, 0, m_array, m_count, c.Count);
+    c.CopyTo(m_array, m_count);
     m_count += c.Count;
     version++;
 
@@ -587,8 +585,9 @@ internal class StringList : ICollection, IList, ICloneable {
   #region Private ICollection Implementations
 
   void ICollection.CopyTo(Array arr, int index) {
-    // The cast throws InvalidCastException if the array is not a string array.
-    CopyTo((string[])arr, index);
+    // Any array type that can hold strings, such as an object array, is accepted.
+    string[] items = ToArray();
+    Array.Copy(items, 0, arr, index, items.Length);
   }
 
   #endregion ICollection Implementations
@@ -914,8 +913,8 @@ internal class StringList : ICollection, IList, ICloneable {
     /// </summary>
     internal SynchronizedStringList(StringList list) : base(StringList.CreationTag.Default)
     {
-      // Caching SyncRoot also means that when the wrapped list's Clear swaps its array, this
-      // wrapper keeps locking the old array object.
+      // Caching SyncRoot is safe because the wrapped list's lock object stays the same when its
+      // array is replaced.
       m_SyncRoot = list.SyncRoot;
       m_Collection = list;
     }
