@@ -414,7 +414,7 @@ namespace CenterSpace.NMath.Stats
       while((line = sr.ReadLine())!=null)
       {
         string[] strings = line.Split(delim);
-        if (strings.Length != 0)  // in case of empty line
+        if (line.Length != 0)  // in case of empty line
         {
           t.Add(DirectionType.Bottom, strings);
         }
