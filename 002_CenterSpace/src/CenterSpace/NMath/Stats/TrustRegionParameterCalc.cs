@@ -285,10 +285,10 @@ namespace App.Filters
     {
       for( int i = 0; i < X.Rows; i++ )
       {
-        // pi_i is the logistic function of x_i dot beta; e.g. a dot product of 0 gives 0.5. Large
-        // positive dot products can overflow Exp to infinity.
-        double tmp = Math.Exp( NMathFunctions.Dot( beta, X.Row( i ) ) );
-        pi_[i] = ( tmp / ( 1.0 + tmp ) );
+        // pi_i is the logistic function of x_i dot beta; e.g. a dot product of 0 gives 0.5. Exp is
+        // only taken of non-positive values, so large dot products of either sign do not overflow.
+        double tmp = NMathFunctions.Dot( beta, X.Row( i ) );
+        pi_[i] = ( tmp >= 0.0 ) ? ( 1.0 / ( 1.0 + Math.Exp( -tmp ) ) ) : ( Math.Exp( tmp ) / ( 1.0 + Math.Exp( tmp ) ) );
       }
       for( int j = 0; j < likelihoodPartials.Length; j++ )
       {
