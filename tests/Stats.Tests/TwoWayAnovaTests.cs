@@ -176,6 +176,14 @@ namespace Stats.Tests
       Assert.Equal( 4, t.ErrorDegreesOfFreedom );
       Assert.Equal( 8, t.ErrorSumOfSquares, 1e-9 );
       Assert.Equal( 126, t.TotalSumOfSquares, 1e-9 );
+      // Subject parameters 1-2 code g1 (the first level of G), 3-4 code g2; each is the subject
+      // mean less its group mean: g1 subjects 3, 6, 6 about 5, g2 subjects 7, 8, 12 about 9.
+      AnovaRegressionSubjectParam[] subjects = new TwoWayRanova( data, 0, 1, 2 ).RegressionSubjectParameters;
+      for ( int i = 0; i < 4; i++ )
+      {
+        Assert.Equal( i < 2 ? "g1" : "g2", subjects[i].FactorLevel );
+        Assert.Equal( new double[] { -2, 1, -2, -1 }[i], subjects[i].Value, 1e-9 );
+      }
     }
 
     [Fact]

@@ -89,9 +89,9 @@ namespace CenterSpace.NMath.Stats
             // blockParams in CreateAnovaTable.
             int paramIndex = 1, elem = 0;
 
-            // Levels of factor B are walked from last to first, while nonRepeatedSubjectCounts_ is
+            // Levels of factor B are walked from first to last, while nonRepeatedSubjectCounts_ is
             // indexed by the same j. Each level contributes count-1 dummy variables.
-            for ( int j = factorB_.NumberOfLevels - 1; j >= 0; j-- )
+            for ( int j = 0; j < factorB_.NumberOfLevels; j++ )
             {
                 ignore = factorB_.Levels[j];
                 for ( int i = 0; i < nonRepeatedSubjectCounts_[j] - 1; i++ )
