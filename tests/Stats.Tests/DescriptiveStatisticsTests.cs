@@ -45,6 +45,7 @@ namespace Stats.Tests
       // Squares of ints are taken in double: sqrt((50000^2 + 50000^2) / 2) = 50000.
       Assert.Equal( 50000.0, StatsFunctions.RMS( new[] { 50000, 50000 } ) );
       Assert.Equal( 50000.0, StatsFunctions.RMS( new DFIntColumn( "n", 50000, 50000 ) ) );
+      Assert.Equal( 50000.0, StatsFunctions.WeightedMean( new[] { 50000 }, new[] { 50000 } ) );
     }
 
     [Fact]

@@ -100,7 +100,7 @@ namespace CenterSpace.NMath.Stats
       double weightSum = 0;
       for (int i = 0; i < data.Length; i++)
       {
-        sum += data[i] * weights[i];
+        sum += (double)data[i] * weights[i];
         weightSum += weights[i];
       }
 
@@ -207,7 +207,7 @@ namespace CenterSpace.NMath.Stats
             DFIntColumn w = (DFIntColumn)weights;
             for (int i = 0; i < d.Count; i++)
             {
-              sum += d[i] * w[i];
+              sum += (double)d[i] * w[i];
               weightSum += w[i];
             }
           }
