@@ -406,7 +406,7 @@ namespace CenterSpace.NMath.Stats
     internal static Table Load(string fileName, char delimChar)
     {
       Stream s = new BufferedStream( new FileStream(fileName, 
-        FileMode.Open));
+        FileMode.Open, FileAccess.Read));
       StreamReader sr = new StreamReader(s, Encoding.ASCII);
       Table t = new Table();
       string line = null;
