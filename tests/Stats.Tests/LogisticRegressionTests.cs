@@ -104,6 +104,14 @@ namespace Stats.Tests
     }
 
     [Fact]
+    public void LogLikelihoodOfLargeLinearPredictors()
+    {
+      // y x'b - ln(1 + e^(x'b)) at x'b = 800, y = 1 and x'b = -800, y = 0 is 800 - 800 and 0 - 0,
+      // less ln(1 + e^-800), which is 0 in double: 0, by hand.
+      Assert.Equal( 0.0, LogisticRegression<TrustRegionParameterCalc>.LogLikelihood( new DoubleMatrix( new double[,] { { 800 }, { -800 } } ), new DoubleVector( 1.0 ), new DoubleVector( 1.0, 0.0 ) ) );
+    }
+
+    [Fact]
     public void RowsEqualWithinTheToleranceShareOnePattern()
     {
       // Shifts of 1e-9 and 2e-9 are far inside the relative 1e-6 tolerance (|x| >= 1): still the

@@ -102,7 +102,7 @@ namespace CenterSpace.NMath.Stats
       DoubleVector linear = NMathFunctions.Product( X, beta );
       double logLikelihood = 0.0;
       for( int i = 0; i < y.Length; i++ )
-        logLikelihood += y[i] * linear[i] - Math.Log( 1.0 + Math.Exp( linear[i] ) );
+        logLikelihood += y[i] * linear[i] - ( Math.Max( linear[i], 0.0 ) + Math.Log( 1.0 + Math.Exp( -Math.Abs( linear[i] ) ) ) );
       return logLikelihood;
     }
 
