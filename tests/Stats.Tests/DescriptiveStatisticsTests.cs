@@ -27,6 +27,9 @@ namespace Stats.Tests
       Assert.Equal( 4.5, StatsFunctions.Percentile( D, 0.5 ) );
       Assert.Equal( 4.0, StatsFunctions.Quartile( D, 1 ) );
       Assert.Equal( 5.5, StatsFunctions.Quartile( D, 3 ) );
+      double[] unsorted = { 3, 1, 2 };
+      Assert.Equal( 2.0, StatsFunctions.Percentile( unsorted, 0.5 ) );
+      Assert.Equal( new double[] { 3, 1, 2 }, unsorted );   // the caller's order is kept
       // Skewness: biased m3 / m2^1.5 = (42/8) / 8; unbiased n / ((n-1)(n-2)) * 42 / s^3 with s^2 = 32/7.
       Assert.Equal( 0.65625, StatsFunctions.Skewness( D, BiasType.Biased ), 12 );
       Assert.Equal( 8.0 / ( 7 * 6 ) * 42 / Math.Pow( 32.0 / 7, 1.5 ), StatsFunctions.Skewness( D, BiasType.Unbiased ), 12 );
@@ -38,6 +41,11 @@ namespace Stats.Tests
       Assert.Equal( 32.0 / 7, StatsFunctions.Variance( v, BiasType.Unbiased ), 12 );
       Assert.Equal( 4.5, StatsFunctions.Percentile( v, 0.5 ) );
       Assert.Equal( 0.65625, StatsFunctions.Skewness( v, BiasType.Biased ), 12 );
+
+      // Squares of ints are taken in double: sqrt((50000^2 + 50000^2) / 2) = 50000.
+      Assert.Equal( 50000.0, StatsFunctions.RMS( new[] { 50000, 50000 } ) );
+      Assert.Equal( 50000.0, StatsFunctions.RMS( new DFIntColumn( "n", 50000, 50000 ) ) );
+      Assert.Equal( 50000.0, StatsFunctions.WeightedMean( new[] { 50000 }, new[] { 50000 } ) );
     }
 
     [Fact]
@@ -67,6 +75,10 @@ namespace Stats.Tests
       // Ties share the rank of the first of the run.
       Assert.Equal( new[] { 4, 1, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 } ) );
       Assert.Equal( new[] { 1, 4, 2, 2 }, StatsFunctions.Ranks( new double[] { 3, 1, 2, 2 }, SortingType.Descending ) );
+      Assert.Equal( new[] { 1 }, StatsFunctions.Ranks( new[] { 7 } ) );   // one value has rank 1
+      // Among one value 5, 7 goes after it and 3 before it.
+      Assert.Equal( 2, StatsFunctions.Rank( new double[] { 5 }, 7.0, SortingType.Ascending ) );
+      Assert.Equal( 1, StatsFunctions.Rank( new double[] { 5 }, 3.0, SortingType.Ascending ) );
     }
 
     [Fact]
@@ -99,6 +111,8 @@ namespace Stats.Tests
       IDFColumn replaced = StatsFunctions.If( new DFNumericColumn( "x", 1, -2, 3 ), x => x < 0, 0.0 );
       Assert.Equal( new[] { 1.0, 0, 3 }, replaced.ToDoubleArray() );
       Assert.Equal( 2, StatsFunctions.CountIf( new DFIntColumn( "n", 1, 5, 7 ), ( int x ) => x > 2 ) );
+      // int.MinValue marks the second data row missing, so the sum column adds rows 1 and 3 only.
+      Assert.Equal( 40.0, StatsFunctions.NaNSumIf( new DFIntColumn( "d", 1, int.MinValue, 3 ), ( int x ) => true, new DFNumericColumn( "s", 10, 20, 30 ) ) );
     }
 
     [Fact]
@@ -150,6 +164,7 @@ namespace Stats.Tests
     {
       DFIntColumn n = new DFIntColumn( "n", 1, 2, 3, 4 );
       Assert.Equal( 2.5, StatsFunctions.Mean( n ) );
+      Assert.Equal( (double)int.MaxValue, StatsFunctions.Mean( new DFIntColumn( "big", int.MaxValue, int.MaxValue ) ) );
       Assert.Equal( 5.0 / 3, StatsFunctions.Variance( n, BiasType.Unbiased ), 12 );  // squares 2.25 + 0.25 + 0.25 + 2.25
       Assert.Equal( 2.5, StatsFunctions.Median( n ) );
       Assert.Equal( 2.5, StatsFunctions.Percentile( n, 0.5 ) );

@@ -70,6 +70,13 @@ namespace Stats.Tests
       for( int i = 0; i < 4; i++ )
         for( int j = 0; j < 2; j++ )
           Assert.Equal( nipals.Calculator.Coefficients[i, j], simpls.Calculator.Coefficients[i, j], 1e-8 );
+      // NIPALS works on the centred Y, so a constant added to Y leaves the weights unchanged.
+      var plain = new PLS2NipalsAlgorithm();
+      var shifted = new PLS2NipalsAlgorithm();
+      plain.Calculate( X, Y, 1 );
+      shifted.Calculate( X, Matrix( 8, 2, ( i, j ) => Y[i, j] + 1e6 ), 1 );
+      for( int i = 0; i < 4; i++ )
+        Assert.Equal( plain.PredictorWeights[i, 0], shifted.PredictorWeights[i, 0], 1e-8 );
     }
 
     [Fact]
@@ -276,6 +283,10 @@ namespace Stats.Tests
         mse[a - 1] = cv.AverageMeanSqrError.ToArray().Sum();
       }
       Assert.All( mse.Skip( 1 ), m => Assert.True( m < mse[0] / 10 ) );
+      // The parameterless constructor, with the subset generator set afterwards, gives the same.
+      var set = new SparsePLSDACrossValidation() { SubsetGenerator = new LeaveOneOutSubsets() };
+      set.DoCrossValidation( X, y, 2, new[] { 1, 1 } );
+      Assert.Equal( mse[1], set.AverageMeanSqrError.ToArray().Sum(), 12 );
     }
 
     [Theory]
@@ -308,6 +319,13 @@ namespace Stats.Tests
         Assert.Equal( sizes, folds.Select( f => f.Length ).ToArray() );
         Assert.Equal( Enumerable.Range( 0, 10 ), folds.SelectMany( f => Enumerable.Range( 0, f.Length ).Select( i => f[i] ) ).OrderBy( i => i ) );
       }
+      // A deserialized KFoldsSubsets deals the rows as a new one does.
+      var serializer = new System.Runtime.Serialization.DataContractSerializer( typeof( KFoldsSubsets ) );
+      var stream = new System.IO.MemoryStream();
+      serializer.WriteObject( stream, new KFoldsSubsets( 3 ) );
+      stream.Position = 0;
+      Subset[] copied = ( (KFoldsSubsets)serializer.ReadObject( stream ) ).GetTestingSubsets( x, x );
+      Assert.Equal( new[] { 4, 3, 3 }, copied.Select( f => f.Length ).ToArray() );
       Assert.Throws<ArgumentException>( () => new KFoldsSubsets( 1 ) );
       Assert.Throws<InvalidArgumentException>( () => new KFoldsSubsets( 3, new NiederreiterQuasiRandomGenerator( 2 ) ) );
       Assert.Throws<InvalidArgumentException>( () => new LeaveOneOutSubsets().GetTestingSubsets( x, new DoubleMatrix( 9, 1 ) ) );
@@ -324,11 +342,11 @@ namespace Stats.Tests
     [Fact]
     public void CrossValidationReportsSubsetsThatFail()
     {
-      // With one pass the power method stops at its first test, where the start vector (the raw
-      // first column of Y) still differs from the first iterate: each subset fails, and the
-      // messages are joined with commas.
+      // With one pass the power method stops at its first test, where the start vector (the first
+      // column of the centred Y, here X itself with five columns) still differs from the first
+      // iterate: each subset fails, and the messages are joined with commas.
       var cv = new PLS2CrossValidation( new PLS2NipalsAlgorithm() { MaxIterations = 1 }, new KFoldsSubsets( 2 ) );
-      cv.DoCrossValidation( LatentX(), LatentY(), 1 );
+      cv.DoCrossValidation( LatentX(), LatentX(), 1 );
       Assert.False( cv.IsGood );
       Assert.Equal( 2, cv.Message.Split( ", " ).Length );
       Assert.StartsWith( "Power method", cv.Message );
