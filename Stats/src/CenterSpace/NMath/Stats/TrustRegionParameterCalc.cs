@@ -288,7 +288,8 @@ namespace App.Filters
         // pi_i is the logistic function of x_i dot beta; e.g. a dot product of 0 gives 0.5. Exp is
         // only taken of non-positive values, so large dot products of either sign do not overflow.
         double tmp = NMathFunctions.Dot( beta, X.Row( i ) );
-        pi_[i] = ( tmp >= 0.0 ) ? ( 1.0 / ( 1.0 + Math.Exp( -tmp ) ) ) : ( Math.Exp( tmp ) / ( 1.0 + Math.Exp( tmp ) ) );
+        double e = Math.Exp( -Math.Abs( tmp ) );
+        pi_[i] = ( tmp >= 0.0 ) ? ( 1.0 / ( 1.0 + e ) ) : ( e / ( 1.0 + e ) );
       }
       for( int j = 0; j < likelihoodPartials.Length; j++ )
       {
