@@ -121,6 +121,13 @@ namespace Stats.Tests
       Assert.Equal( 12.5, test.Statistic );
       Assert.Equal( 0.2228010, test.P, 1e-6 );
       Assert.Throws<InvalidArgumentException>( () => new WilcoxonSignedRankTest( new[] { 1, 2 }, new[] { 1, 2 } ) );
+      // n = 1100: signs + - - + in each run of four ranks, and rank 1100 negative, give
+      // W+ = 1100*1101/4 - 1100; sigma^2 = 1100*1101*2201/24, z = (-1100 + 0.5)/sigma = -0.1043280,
+      // two-sided P = 2 Phi(z) = 0.9169091.
+      var d = new double[1100];
+      for ( int i = 1; i <= 1100; i++ )
+        d[i - 1] = ( i % 4 == 1 || i % 4 == 0 ) && i < 1100 ? i : -i;
+      Assert.Equal( 0.9169091, new WilcoxonSignedRankTest( d, new double[1100] ).P, 1e-6 );
     }
 
     [Fact]

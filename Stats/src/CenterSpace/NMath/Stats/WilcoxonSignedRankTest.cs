@@ -600,7 +600,7 @@ namespace CenterSpace.NMath.Stats
          else
          {
             // Use normal approximation
-            double xw = this.Statistic - N * (N + 1) / 4.0;
+            double xw = this.Statistic - (double)N * (N + 1) / 4.0;
             double continuityCorrection = 0.0;
 
             switch (this.Type)
@@ -630,7 +630,7 @@ namespace CenterSpace.NMath.Stats
 
             // The variance N(N+1)(2N+1)/24 is reduced by the tie term. Zero differences were
             // already removed, so N counts only non-zero pairs.
-            double sigma_W = Math.Sqrt((N * (N + 1) * (2 * N + 1) / 24.0 - temp));
+            double sigma_W = Math.Sqrt(((double)N * (N + 1) * (2 * N + 1) / 24.0 - temp));
             // Example: N = 4, Statistic 8, no ties. Mean 5, xw 3, sigma sqrt(7.5) ≈ 2.739. A
             // two-sided correction of 0.5 gives w ≈ 0.913.
             double w = (xw - continuityCorrection) / sigma_W;
