@@ -79,6 +79,15 @@ namespace Stats.Tests
       // The columns of V group as the columns of H0 do: 0-2 and 3-5.
       Assert.Equal( new[] { 0, 0, 0, 1, 1, 1 }, clustering.ClusterSet.Clusters );
       AssertBlocks( clustering.Connectivity );
+      // ++ and -- give new matrices, each entry one up or down, and leave their operand as it
+      // was; a copy with the same data and labels is Equal, so it hashes the same.
+      ConnectivityMatrix c = clustering.Connectivity, up = c, down = c;
+      up++;
+      down--;
+      Assert.Equal( 2.0, up[0, 0] );
+      Assert.Equal( -1.0, down[0, 3] );
+      AssertBlocks( c );
+      Assert.Contains( (ConnectivityMatrix)c.Clone(), new System.Collections.Generic.HashSet<ConnectivityMatrix> { c } );
 
       // Every run finds the same groups, so the average of the connectivity matrices is the same
       // 0/1 pattern; the data frame's headers label its rows and columns, in column order.

@@ -247,13 +247,13 @@ namespace CenterSpace.NMath.Stats
     /// </summary>
     /// <remarks>
     /// This is not intended to be a high quality hash function, it just
-    /// adds the hash codes of the data matrix and the labels list.
+    /// adds the hash code of the data matrix and the number of labels.
     /// </remarks>
     public override int GetHashCode()
     {
-      // List<string> does not override GetHashCode, so this term is by reference; matrices that
-      // are Equal can still hash differently.
-      return base.GetHashCode() + labels_.GetHashCode();
+      // Equals compares the labels by count and membership, not by order, so only their count
+      // takes part; matrices that are Equal hash the same.
+      return base.GetHashCode() + labels_.Count;
     }
 
     protected void SetLabels( IEnumerable<string> labels )
@@ -340,12 +340,12 @@ namespace CenterSpace.NMath.Stats
     /// the corresponding element in A.</returns>
     public static ConnectivityMatrix operator ++( ConnectivityMatrix A )
     {
-      // Inc is the same object as A, so A itself gets the incremented data and is returned.
-      ConnectivityMatrix Inc = A;
+      // Inc is a copy of A with its labels, so A itself keeps its data.
+      ConnectivityMatrix Inc = (ConnectivityMatrix) A.Clone();
       DoubleVector data = A.DataVector;
-      // The incremented vector is assigned back to A's DataVector, replacing A's data.
+      // The incremented vector is a new one, assigned to the copy's DataVector.
       Inc.DataVector = ++data;
-      return A;
+      return Inc;
     }
 
     /// <summary>
@@ -356,10 +356,10 @@ namespace CenterSpace.NMath.Stats
     /// the corresponding element in A.</returns>
     public static ConnectivityMatrix operator --( ConnectivityMatrix A )
     {
-      ConnectivityMatrix Dec = A;
+      ConnectivityMatrix Dec = (ConnectivityMatrix) A.Clone();
       DoubleVector data = A.DataVector;
       Dec.DataVector = --data;
-      return A;
+      return Dec;
     }
 
     /// <summary>
