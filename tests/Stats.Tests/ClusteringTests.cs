@@ -100,6 +100,10 @@ namespace Stats.Tests
       Assert.Equal( 9, km.Iterations );
       Assert.False( km.MaxIterationsMet );
       Assert.Equal( new[] { 0.0, 4 }, km.InitialCenters.Col( 0 ).ToArray() );
+      // Quick-cluster starts: 10 is farther from both 0 and 2 than they are from each other, so it
+      // replaces the one of the pair nearer to it, 2, widening the spacing to 10.
+      km.Cluster( 2, KMeansClustering.Start.QuickCluster );
+      Assert.Equal( new[] { 0.0, 10 }, km.InitialCenters.Col( 0 ).ToArray() );
     }
 
     [Fact]

@@ -1373,7 +1373,7 @@ namespace CenterSpace.NMath.Stats
         {
           // Of the closest pair, drop the center that lies nearer the candidate. The one kept is
           // the one farther from the new point, which keeps the spacing larger.
-          if ( dv[d1] < dv[d2] )
+          if ( dv[d1] > dv[d2] )
           {
             // Slots are reused in place, so centerset indices stay fixed and the cached pair
             // distances of other slots stay valid.
