@@ -101,6 +101,10 @@ namespace Stats.Tests
       Assert.Equal( 8.0 / 30, sized.Groups[0].AverageEstimatedProbability, 1e-7 );
       Assert.Equal( h, sized.Value, 1e-6 );
       Assert.Equal( Erfc( Math.Sqrt( h / 2 ) ), sized.PValue, 1e-6 );
+
+      // A comparer that tells every row apart leaves 60 one-row patterns, 15 to each probability;
+      // groups of 15 are again the four patterns, so the value is the same.
+      Assert.Equal( x2, analysis.HLStatistic( 4, System.Collections.Generic.EqualityComparer<DoubleVector>.Default ).Value, 1e-6 );
     }
 
     [Fact]

@@ -254,9 +254,8 @@ namespace CenterSpace.NMath.Stats
       // Sort the indices based on the estimated probability
       // Need a Comparer<int> so we can sort by sorting function
       IComparer<int> comparer = new ProbabilityComparer(estProbs);
-      // Patterns are ordered by the predicted probability of their representative row. Two
-      // patterns with equal probability compare as equal, so SortedDictionary throws on adding the
-      // second as a duplicate key.
+      // Patterns are ordered by the predicted probability of their representative row, and
+      // patterns with equal probability by that row's index.
       SortedDictionary<int, List<int>> sortedCovMap =
         new SortedDictionary<int, List<int>>(indMap, comparer);
       // Now assign to groups
@@ -344,8 +343,7 @@ namespace CenterSpace.NMath.Stats
       List<int> sortedIndices = new List<int>();
       for (int i=0; i < nObs; i++)
         sortedIndices.Add(i);
-      // List.Sort is unstable, so rows with equal probability may land in either neighbouring
-      // group.
+      // Rows with equal probability are kept in index order.
       sortedIndices.Sort(new ProbabilityComparer(estimatedProbabilities));
       List<List<int>> groupsIndices = new List<List<int>>();
       int currIndexPosition = 0;
@@ -862,7 +860,8 @@ namespace CenterSpace.NMath.Stats
       #region IComparer<int> Members
 
       /// <summary>
-      /// NaN probabilities compare as equal to everything, which breaks ordering consistency.
+      /// Equal probabilities, and a NaN against anything, are ordered by index, so distinct indices
+      /// never compare equal. A NaN probability still breaks ordering consistency.
       /// </summary>
       public int Compare(int x, int y)
       {
@@ -872,7 +871,7 @@ namespace CenterSpace.NMath.Stats
           return -1;
         else if (xp > yp)
           return 1;
-        return 0;
+        return x.CompareTo(y);
       }
       #endregion
 
