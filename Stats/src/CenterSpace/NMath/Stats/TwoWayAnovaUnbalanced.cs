@@ -805,7 +805,8 @@ namespace CenterSpace.NMath.Stats
                break;
             case ParameterOrder.Interaction_FactorB_FactorA:
                {
-                  interactionSS = parameterSumOfSquares[paramSlices.InteractionRegressionSlice];
+                  factandSSpair = new Tuple<Factor, DoubleVector>( factorA_,
+                     parameterSumOfSquares[paramSlices.FactorAregressionSlice] );
                }
                break;
             // An order missing from this switch fails loudly instead of leaving both outputs null
@@ -908,7 +909,7 @@ namespace CenterSpace.NMath.Stats
 
                // only FactorA_FactorB_Interaction has the interaction params between
                // the two factor params, FactorA_FactorB does not, continuing on...
-               if ( paramSlices.ParamOrder == ParameterOrder.FactorA_FactorB_Interaction )
+               if ( paramOrder == ParameterOrder.FactorA_FactorB_Interaction )
                {
                   for ( int i = 0; i < paramSlices.NumInteractionParams; i++ )
                   {
