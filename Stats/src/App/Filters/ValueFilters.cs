@@ -499,6 +499,7 @@ namespace App.Filters
         /// <summary>
         /// Filter for strings less than or equal to a given string.
         /// </summary>
+        [Serializable]
         internal class StringLessThanOrEqual : StringFilter
         {
             /// <summary>
@@ -513,9 +514,7 @@ namespace App.Filters
 
             internal override bool Matches( string x )
             {
-                // Uses the same culture-sensitive ordering as the other string filters. This class
-                // has no [Serializable] attribute, unlike its siblings, so it behaves differently
-                // if a filter is serialized.
+                // Uses the same culture-sensitive ordering as the other string filters.
                 return x.CompareTo( value ) <= 0;
             }
 
