@@ -150,13 +150,14 @@ namespace Stats.Tests
     // any B (size b) would not lower the total within sum of squares:
     // b/(b+1)|x-cB|^2 >= a/(a-1)|x-cA|^2.
     [Theory]
-    [InlineData( 1 )]
-    [InlineData( 8 )]
-    public void RandomStartsEndWhereNoSingleTransferLowersTheSum( int seed )
+    [InlineData( 1, 3 )]
+    [InlineData( 8, 3 )]
+    [InlineData( 31, 4 )]
+    public void RandomStartsEndWhereNoSingleTransferLowersTheSum( int seed, int k )
     {
-      int[] c = new KMeansClustering( Groups ).Cluster( 3, new RandGenMTwist( seed ) ).Clusters;
-      int[] n = new int[3];
-      var centers = new double[3, 2];
+      int[] c = new KMeansClustering( Groups ).Cluster( k, new RandGenMTwist( seed ) ).Clusters;
+      int[] n = new int[k];
+      var centers = new double[k, 2];
       for ( int i = 0; i < c.Length; i++ )
       {
         n[c[i]]++;
@@ -168,7 +169,7 @@ namespace Stats.Tests
       for ( int i = 0; i < c.Length; i++ )
       {
         int a = c[i];
-        for ( int b = 0; b < 3; b++ )
+        for ( int b = 0; b < k; b++ )
         {
           if ( b == a ) continue;
           Assert.True( dist( i, b ) >= dist( i, a ), $"object {i} is nearer center {b}" );
