@@ -340,11 +340,9 @@ namespace CenterSpace.NMath.Stats
     /// the corresponding element in A.</returns>
     public static ConnectivityMatrix operator ++( ConnectivityMatrix A )
     {
-      // Inc is a copy of A with its labels, so A itself keeps its data.
-      ConnectivityMatrix Inc = (ConnectivityMatrix) A.Clone();
       DoubleVector data = A.DataVector;
-      // The incremented vector is a new one, assigned to the copy's DataVector.
-      Inc.DataVector = ++data;
+      // ++ gives a new vector, so A keeps its data; the new matrix keeps A's labels.
+      ConnectivityMatrix Inc = new ConnectivityMatrix( ++data, A.Order, A.Labels );
       return Inc;
     }
 
@@ -356,9 +354,8 @@ namespace CenterSpace.NMath.Stats
     /// the corresponding element in A.</returns>
     public static ConnectivityMatrix operator --( ConnectivityMatrix A )
     {
-      ConnectivityMatrix Dec = (ConnectivityMatrix) A.Clone();
       DoubleVector data = A.DataVector;
-      Dec.DataVector = --data;
+      ConnectivityMatrix Dec = new ConnectivityMatrix( --data, A.Order, A.Labels );
       return Dec;
     }
 
